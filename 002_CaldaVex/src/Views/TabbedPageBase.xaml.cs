@@ -1,0 +1,48 @@
+using System;
+using CaldaVex.Base;
+using CaldaVex.Resources;
+using Xamarin.Forms;
+using System.Net.Http;
+using Newtonsoft.Json;
+using CaldaVex.Extensions;
+using System.Net.Http.Headers;
+using CaldaVex.Interfaces;
+using Xamarin.Forms.Xaml;
+
+namespace CaldaVex.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TabbedPageBase : TabbedPage
+    {
+        public ViewModelBase ViewModel;
+
+        public TabbedPageBase(ViewModelBase vm)
+        {
+            InitializeComponent();
+
+            // Adds the shared resource dictionary after InitializeComponent, so XAML
+            // StaticResource lookups on this page cannot see it.
+            Resources.Add(new BaseResourceDictionary());
+
+            ViewModel = vm;
+            BindingContext = ViewModel;
+            Padding = 3;
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (ViewModel != null)
+            {
+                // IsBusy stays true until the view model's OnAppearing completes; if that call
+                // throws, it is never reset to false.
+                ViewModel.IsBusy = true;
+
+                await ViewModel.OnAppearing();
+
+                ViewModel.IsBusy = false;
+            }
+        }
+    }
+}

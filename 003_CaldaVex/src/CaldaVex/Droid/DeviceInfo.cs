@@ -1,0 +1,70 @@
+using CaldaVex.Base;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.Bluetooth;
+using AndroidX.Core.Content.PM;
+
+namespace CaldaVex.Droid
+{
+    public class DeviceInfo : IDeviceInfo
+    {
+        Context _context => Xamarin.Forms.Forms.Context;
+
+        public long GetBuildNumber()
+        {
+            var context = _context;
+            var pm = context.PackageManager;
+            var packages = pm.GetInstalledPackages(Android.Content.PM.PackageInfoFlags.MetaData);
+            var info = pm.GetPackageInfo(context.PackageName, 0);
+            // Either path returns the full 64-bit version code; only API 28 and above is checked
+            // explicitly.
+            if ((int)Build.VERSION.SdkInt >= 28)
+            {
+                return PackageInfoCompat.GetLongVersionCode(info);
+            }
+
+            return info.LongVersionCode;
+        }
+
+        /// <summary>
+        /// Fails on no error: any exception reading the Bluetooth name is swallowed and the system
+        /// device name used.
+        /// </summary>
+        public string GetDeviceName()
+        {
+            string btDeviceName = "";
+            
+            ExceptionCore.SwallowAnyException(() =>
+                {
+                    BluetoothAdapter btAdapter = BluetoothAdapter.DefaultAdapter;
+                    btDeviceName = btAdapter?.Name;
+                }
+            );
+
+            // A null or empty adapter name both fall back to the system name.
+            if (string.IsNullOrEmpty(btDeviceName))
+            {
+                btDeviceName = Xamarin.Essentials.DeviceInfo.Name;
+            }
+
+            return btDeviceName;
+        }
+
+        public string GetUniqueIdentifier() {
+            // Returns Android's Secure.AndroidId setting for this device.
+            return Android.Provider.Settings.Secure.GetString(_context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+        }
+            
+
+        public System.Version GetVersion()
+        {
+            var info = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
+            // Throws if VersionName is not a dotted numeric version, for example "2.3.1".
+            return new System.Version(info.VersionName);
+        }
+    }
+}
