@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace CaldaVex.Base
 {
-    public static class PersistentProperties
+    public static partial class PersistentProperties
     {
         public static bool IsVendor
         {

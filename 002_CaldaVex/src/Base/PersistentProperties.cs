@@ -11,7 +11,7 @@ namespace CaldaVex.Base
     /// App settings stored in Xamarin.Essentials Preferences under each property's own name, plus
     /// some values that are held only in memory.
     /// </summary>
-    public class PersistentProperties
+    public static partial class PersistentProperties
     {
 
         public static bool NotificationsEnabled {
@@ -83,21 +83,6 @@ namespace CaldaVex.Base
             set => Preferences.Set(nameof(LeaflySecret), value);
         }
 
-        /// <summary>
-        /// Empty until set; PushHubKeys then falls back to a test value only in debug builds.
-        /// </summary>
-        public static string PushHubUrl {
-            get => Preferences.Get(nameof(PushHubUrl), "");
-            set => Preferences.Set(nameof(PushHubUrl), value);
-        }
-        public static string PushHubKey {
-            get => Preferences.Get(nameof(PushHubKey), "");
-            set => Preferences.Set(nameof(PushHubKey), value);
-        }
-        public static string PushHubName {
-            get => Preferences.Get(nameof(PushHubName), "");
-            set => Preferences.Set(nameof(PushHubName), value);
-        }
         public static string DeviceTimeUsed {
             get => Preferences.Get(nameof(DeviceTimeUsed), "");
             set => Preferences.Set(nameof(DeviceTimeUsed), value);

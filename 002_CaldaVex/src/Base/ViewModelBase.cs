@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using CaldaVex.Services;
-using CaldaVex.Helpers;
 using CaldaVex.Commands;
 using Xamarin.Forms;
 using System.Threading;
 using Newtonsoft.Json;
 using Microsoft.Azure.NotificationHubs;
 using Xamarin.Essentials;
-using CaldaVex.Pages;
 
 namespace CaldaVex.Base
 {
@@ -257,5 +255,35 @@ namespace CaldaVex.Base
         /// </summary>
         public static int TimeMinimumLengthLoadingMS = 750;
         private DateTime _timeLoadingCanDissapear = new DateTime();
+
+        /// <summary>
+        /// Shows the loading popup while the task runs, for at least TimeMinimumLengthLoadingMS;
+        /// one loading run at a time per screen model.
+        /// </summary>
+        protected Task RunWithLoading(Task task)
+        {
+            return _lockLoadingPage.LockAsync(async () =>
+            {
+                _timeLoadingCanDissapear = DateTime.Now.AddMilliseconds(TimeMinimumLengthLoadingMS);
+                await Managers.ViewManager.Inst.ShowLoading();
+                try
+                {
+                    await task;
+                }
+                finally
+                {
+                    var remaining = _timeLoadingCanDissapear - DateTime.Now;
+                    if (remaining > TimeSpan.Zero)
+                        await Task.Delay(remaining);
+                    await Managers.ViewManager.Inst.HideLoading();
+                }
+            });
+        }
+
+        protected async Task<T> ResultWIthLoading<T>(Task<T> task)
+        {
+            await RunWithLoading(task);
+            return await task;
+        }
     }
 }

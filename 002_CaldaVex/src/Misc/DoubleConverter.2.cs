@@ -6,19 +6,8 @@ namespace CaldaVex.Misc
     /// <summary>
     /// Two-way converter between a double and its text for entry fields.
     /// </summary>
-    public class DoubleConverter : ODConverterAbs
+    public partial class DoubleConverter : ODConverterAbs
     {
-        public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            if(value is double)
-            {
-                // Uses the current culture, so the decimal separator matches what TryParse expects
-                // in ConvertBack.
-                return value.ToString();
-            }
-            return value;
-        }
-
         public override object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             double returnedDouble;

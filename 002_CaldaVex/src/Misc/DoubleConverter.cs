@@ -7,7 +7,7 @@ namespace CaldaVex.Misc
     /// Turns a numeric string into a double, or a double into "0.00" text, for example 3.456
     /// becomes "3.46".
     /// </summary>
-    public class DoubleConverter : ODConverterAbs
+    public partial class DoubleConverter : ODConverterAbs
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

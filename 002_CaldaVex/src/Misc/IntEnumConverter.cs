@@ -9,7 +9,7 @@ namespace CaldaVex.Misc
     /// <summary>
     /// Shows an int's description from the enum type the mapping chooses for the target type.
     /// </summary>
-    public class IntEnumConverter : ODConverterAbs
+    public partial class IntEnumConverter : ODConverterAbs
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -7,7 +7,7 @@ namespace CaldaVex.Misc
     /// <summary>
     /// True only for null; an empty string gives false.
     /// </summary>
-    public class IsStringNullConverter : ODConverterAbs
+    public partial class IsStringNullConverter : ODConverterAbs
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

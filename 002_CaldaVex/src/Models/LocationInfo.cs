@@ -34,6 +34,7 @@ namespace CaldaVex.Models
         public string LeaflyUrl { get; set; }
         public string InstagramUrl { get; set; }
         public string FacebookUrl { get; set; }
+        public string DutchieUrl { get; set; }
         /// <summary>
         /// The logo is chosen by store name, case-insensitive; any other name gets the McMinnville
         /// logo.

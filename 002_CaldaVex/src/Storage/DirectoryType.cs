@@ -10,6 +10,8 @@ namespace CaldaVex.Storage
     {
         None,
         [Description("Reports")]
-        Reports
+        Reports,
+        [Description("Cache")]
+        Cache
     }
 }

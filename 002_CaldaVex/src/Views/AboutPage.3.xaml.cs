@@ -7,10 +7,9 @@ using Xamarin.Forms.Xaml;
 
 namespace CaldaVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AboutPage : ContentPageBase
     {
-        public AboutPage()
+        public AboutPage() : base(null)
         {
             InitializeComponent();
             // The loop is never awaited and never ends, so it runs for the page's lifetime.

@@ -5,6 +5,13 @@ using Xamarin.Forms;
 
 namespace CaldaVex.Views {
     public partial class AboutPage : ContentPageBase {
+        internal class LocationBlockTemplateLoader {
+            public object[] parentValues;
+            public AboutPage root;
+
+            public object LoadDataTemplate() => LoadLocationBlockTemplate();
+        }
+
         /// <summary>
         /// Builds the view for one location block, with bindings resolved against a LocationBlock
         /// context. The image is added before the scroll view, so the scroll view draws on top of

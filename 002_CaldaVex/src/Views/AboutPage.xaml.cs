@@ -18,6 +18,10 @@ namespace CaldaVex.Views
         /// </summary>
         private bool _doAutoIncrement = true;
 
+        private AboutPage _basePage;
+        private CarouselView _blockCarouselView;
+        private IndicatorView indicatorView;
+
         public AboutPage(LocationInfo info) : base(new ViewModels.AboutViewModel(info))
         {
             InitializeComponent();
@@ -44,6 +48,19 @@ namespace CaldaVex.Views
             // Each advance waits 6 seconds, then moves one block ahead of the current position.
             await Task.Delay(6000);
             RefreshSelectPosition(_blockCarouselView.Position + 1);
+        }
+
+        /// <summary>
+        /// Moves the carousel to the given block; a position past the last block wraps to the
+        /// first.
+        /// </summary>
+        private void RefreshSelectPosition(int position)
+        {
+            var count = (BindingContext as ViewModels.AboutViewModel)?.Blocks?.Count ?? 0;
+            if (count == 0)
+                return;
+
+            Device.BeginInvokeOnMainThread(() => _blockCarouselView.Position = position % count);
         }
 
         private void SwipeGestureRecognizer_Swiped(object sender, SwipedEventArgs e)

@@ -52,6 +52,7 @@ namespace CaldaVex.Views
         /// </summary>
         public Command ExitApp_Command => new Command(async () => 
         {
+            Application.Current.Quit();
         });
     }
 }

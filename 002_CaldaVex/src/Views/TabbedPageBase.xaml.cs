@@ -6,7 +6,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using CaldaVex.Extensions;
 using System.Net.Http.Headers;
-using CaldaVex.Interfaces;
 using Xamarin.Forms.Xaml;
 
 namespace CaldaVex.Views

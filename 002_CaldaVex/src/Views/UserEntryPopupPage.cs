@@ -35,11 +35,10 @@ namespace CaldaVex.Views
                 onCancelClick?.Invoke();
             });
 
-            // Bindings are read when BindingContext is set; properties here raise no change
-            // notification, so Placeholder (assigned after) and Message are picked up only because
-            // the XAML bindings resolve after construction.
-            BindingContext = this;
+            // Bindings are read when BindingContext is set and these properties raise no change
+            // notification, so every one of them is assigned before it.
             Placeholder = placeholder;
+            BindingContext = this;
         }
     }
 }

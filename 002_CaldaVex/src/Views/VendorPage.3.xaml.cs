@@ -1,18 +1,12 @@
 using CaldaVex.Models;
-using CaldaVex.RemoteData;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace CaldaVex.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class VendorPage : TabbedPageBase
 	{
-		public VendorPage()
-		{
-			InitializeComponent();
-		}
 		private DataTemplate LoadDataTemplate()
 		{
 			// The factory runs once for each cell it builds, so every row gets its own views and

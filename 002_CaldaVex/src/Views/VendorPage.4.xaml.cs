@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Extensions;
-using CaldaVex.API;
 using CaldaVex.Models;
 using CaldaVex.Resources;
 using CaldaVex.Services;
@@ -9,14 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CaldaVex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorPage : TabbedPageBase
     {
-        public VendorPage(Vendor vendor, VendorPageSettings vendorPageSettings)
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreatePaymentLogTemplate()
         {
             // The factory runs once per realized cell, so each row gets its own grid and labels;

@@ -15,6 +15,8 @@ namespace CaldaVex.Views
         public VendorPage():base(new VendorPageVM())
         {
                 InitializeComponent();
+            _parLevelsList.ItemTemplate = LoadDataTemplate();
+            _paymentLogsList.ItemTemplate = CreatePaymentLogTemplate();
 
             TaskEx.FireAndForget(async () =>
             {

@@ -6,7 +6,6 @@ using Android.Gms.Extensions;
 using Firebase.Messaging;
 using CaldaVex.Base;
 using CaldaVex.Extensions;
-using CaldaVex.HttpServices;
 using CaldaVex.Models;
 using CaldaVex.PushNotifications;
 using CaldaVex.Storage;
