@@ -1,7 +1,6 @@
 using CaldaVex.Extensions;
 using System;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.ObjectModel;
 namespace CaldaVex.Misc
 {
     /// <summary>

@@ -34,7 +34,7 @@ namespace CaldaVex.Views
             infoLoader.root = this;
             resources.Add("locationInfoTemplate", locationInfoTemplate);
 
-            SetBinding(Page.TitleProperty, "LocationInfo.AppDisplayName");
+            this.SetBinding(Page.TitleProperty, "LocationInfo.AppDisplayName");
             BackgroundColor = primary;
 
             var rootGrid = new Grid
@@ -200,6 +200,9 @@ namespace CaldaVex.Views
             _blockCarouselView.IndicatorView = indicatorView;
             _blockCarouselView.BackgroundColor = Color.Transparent;
             _blockCarouselView.PositionChanged += _blockCarouselView_PositionChanged;
+            var swipeGesture = new SwipeGestureRecognizer { Direction = SwipeDirection.Left | SwipeDirection.Right };
+            swipeGesture.Swiped += SwipeGestureRecognizer_Swiped;
+            _blockCarouselView.GestureRecognizers.Add(swipeGesture);
             _blockCarouselView.EmptyView = new Label
             {
                 Text = "Loading...",

@@ -61,7 +61,7 @@ namespace CaldaVex.Views
                     {
                         if (raffle.LocationId == location.InventoryLocationNum)
                         {
-                            raffle.Location = new Location()
+                            raffle.Location = new Models.Location()
                             {
                                 Name = location.Name
                             };

@@ -13,6 +13,7 @@ using CaldaVex.Views;
 using WindowsAzure.Messaging.NotificationHubs;
 using System.Threading.Tasks;
 using CaldaVex.Droid;
+using Newtonsoft.Json;
 
 namespace CaldaVex.Android
 {
@@ -62,9 +63,9 @@ namespace CaldaVex.Android
                 if (!data.TryGetValue(PushNotificationConstants.PushJsonTemplateKey, out string json))
                     return;
 
-                // An alert is shown only when both a title and a body are present and the app is
-                // not in the foreground, as long as Background sorts at or below Active; all other
-                // pushes are handed to PushManager.
+                // An alert is shown whenever both a title and a body are present, since Foreground
+                // and Background both sort at or below Background; all other pushes are handed to
+                // PushManager.
                 if (data.TryGetValue(PushNotificationConstants.AlertTitleTemplateKey, out string alertTitle)
                     && data.TryGetValue(PushNotificationConstants.AlertMessageTemplateKey, out string alertBody)
                     && applicationState <= ApplicationState.Background)
@@ -73,7 +74,7 @@ namespace CaldaVex.Android
                     return;
                 }
 
-                PushManager.AddPush(data, applicationState);
+                PushManager.AddPush(JsonConvert.DeserializeObject<PushQueueItem>(json), applicationState);
             }
             catch (Exception e)
             {
@@ -123,7 +124,7 @@ namespace CaldaVex.Android
                 return ApplicationState.Background;
 
             //App still exists;
-            return ApplicationState.Active;
+            return ApplicationState.Foreground;
         }
 
         #region IPushNotifications Implementation

@@ -9,6 +9,7 @@ using CaldaVex.Storage;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(CaldaVex.Droid.CustomWebViewRenderer))]
 namespace CaldaVex.Droid
 {
     public class CustomWebViewRenderer : WebViewRenderer

@@ -10,6 +10,7 @@ using CaldaVex.Base;
 using CaldaVex.PushNotifications;
 using CaldaVex.Views;
 using System;
+using Newtonsoft.Json;
 
 namespace CaldaVex.Droid
 {
@@ -92,8 +93,10 @@ namespace CaldaVex.Droid
         {
             if (intent.Extras != null)
             {
-                // Extract the push notification string
-                var json = intent.GetStringExtra(PushNotificationConstants.PushJsonTemplateKey);
+                // Extract the push notification string that CreateAlertNotification put in
+                var json = intent.GetStringExtra(PushNotificationConstants.NOTIFICATION_JSON_KEY);
+                if (!string.IsNullOrEmpty(json))
+                    PushManager.AddPush(JsonConvert.DeserializeObject<PushQueueItem>(json));
             }
         }
 

@@ -15,6 +15,35 @@ namespace CaldaVex.Droid {
 			}
 		}
 		
+		public partial class Id {
+			
+			// aapt resource value: 0x7f080000
+			public static int cardview = 2131230720;
+			
+			// aapt resource value: 0x7f080001
+			public static int text = 2131230721;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f0b0000
+			public static int custom_toast = 2131427328;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
 		public partial class Xml {
 			
 			// aapt resource value: 0x7f110000
