@@ -18,7 +18,7 @@ namespace CaldaVex.Droid
         {
             var context = _context;
             var pm = context.PackageManager;
-            var packages = pm.GetInstalledPackages(Android.Content.PM.PackageInfoFlags.MetaData);
+            var packages = pm.GetInstalledPackages(global::Android.Content.PM.PackageInfoFlags.MetaData);
             var info = pm.GetPackageInfo(context.PackageName, 0);
             // Either path returns the full 64-bit version code; only API 28 and above is checked
             // explicitly.
@@ -56,7 +56,7 @@ namespace CaldaVex.Droid
 
         public string GetUniqueIdentifier() {
             // Returns Android's Secure.AndroidId setting for this device.
-            return Android.Provider.Settings.Secure.GetString(_context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+            return global::Android.Provider.Settings.Secure.GetString(_context.ContentResolver, global::Android.Provider.Settings.Secure.AndroidId);
         }
             
 

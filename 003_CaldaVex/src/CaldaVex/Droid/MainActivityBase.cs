@@ -42,6 +42,7 @@ namespace CaldaVex.Droid
             // Set once Forms is up; AzureListener reads this flag to drop background pushes when
             // no activity is alive.
             IsAppAlive = true;
+            CreateNotificationChannel();
             ZXing.Mobile.MobileBarcodeScanner.Initialize(Application);
             Rg.Plugins.Popup.Popup.Init(this);
             FFImageLoading.Forms.Platform.CachedImageRenderer.Init(false);
