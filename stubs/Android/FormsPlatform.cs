@@ -238,6 +238,20 @@ namespace Xamarin.Forms.Platform.Android
         protected override void DisableTimer() { _timer?.Dispose(); _timer = null; }
     }
 
+    // The app's private file store, a folder in the data folder.
+    internal sealed class AppStore : IIsolatedStorageFile
+    {
+        private readonly string _root;
+        public AppStore(string root) { _root = root; Directory.CreateDirectory(root); }
+        private string Full(string path) => Path.Combine(_root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Full(path)));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+    }
+
     internal sealed class PlatformServices : IPlatformServices
     {
         private static readonly HashSet<Timer> Timers = new HashSet<Timer>();
@@ -257,9 +271,9 @@ namespace Xamarin.Forms.Platform.Android
             NamedSize.Header => 96, NamedSize.Title => 24, NamedSize.Subtitle => 16, _ => 14,
         };
 
-        // Only image and native renderers use these, and there are none here.
+        // Only image renderers fetch images, and there are none here; UriImageSource keeps its cache in the app store.
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("No image loading on the stand-in");
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No image cache on the stand-in");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore(Path.Combine(DeviceState.Current.DataDir, "isolated"));
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException("No native views to measure");
 
         public void OpenUriAction(Uri uri)
