@@ -60,6 +60,8 @@ namespace DeviceStandIn
             var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return Screen();
             var rest = parts.Length > 1 ? parts[1] : "";
+            if (parts[0] != "screen")
+                DeviceState.Current.CurrentToast = null;
             try
             {
                 switch (parts[0])
@@ -239,7 +241,7 @@ namespace DeviceStandIn
                     sb.AppendLine($"{pad}{Add(button)} (button) {button.Text ?? Source(button.ImageSource)}{(button.IsEnabled ? "" : " (disabled)")}");
                     return;
                 case ImageButton imageButton:
-                    sb.AppendLine($"{pad}{Add(imageButton)} (image button) {Source(imageButton.Source)}");
+                    sb.AppendLine($"{pad}{Add(imageButton)} (image button) {Source(imageButton.Source)}{(imageButton.BackgroundColor == Color.Red ? " (red)" : "")}");
                     return;
                 case Entry entry:
                     sb.AppendLine($"{pad}{Add(entry)} (entry) {(string.IsNullOrEmpty(entry.Text) ? "<" + entry.Placeholder + ">" : entry.Text)}");
@@ -321,7 +323,8 @@ namespace DeviceStandIn
                     sb.AppendLine($"{Indent(depth)}{row} {textCell.Text} {textCell.Detail}".TrimEnd());
                 else if (cell is ViewCell viewCell)
                 {
-                    sb.AppendLine($"{Indent(depth)}{row} (row)");
+                    var background = viewCell.View?.BackgroundColor ?? Color.Default;
+                    sb.AppendLine($"{Indent(depth)}{row} (row){(background == Color.Default || background == Color.Transparent ? "" : " (background " + background.ToHex() + ")")}");
                     Render(sb, viewCell.View, depth + 1);
                 }
             }
@@ -441,7 +444,12 @@ namespace DeviceStandIn
                 case ImageButton imageButton: ((IButtonController)imageButton).SendClicked(); break;
                 case MenuItem menuItem: ((IMenuItemController)menuItem).Activate(); break;
                 case Row row: row.List.NotifyRowTapped(row.Index, row.Cell); break;
-                case Page tab: ((TabbedPage)tab.Parent).CurrentPage = tab; break;
+                case Page tab:
+                    var tabs = (TabbedPage)tab.Parent;
+                    ((IPageController)tabs.CurrentPage)?.SendDisappearing();
+                    tabs.CurrentPage = tab;
+                    ((IPageController)tab).SendAppearing();
+                    break;
                 case View view:
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
                         for (int i = 0; i < tap.NumberOfTapsRequired; i++)
