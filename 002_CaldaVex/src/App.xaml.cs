@@ -16,7 +16,7 @@ namespace CaldaVex
     public partial class App : Application
     {
         /// <summary>
-        /// True between OnSleep and OnResume, so background loops can pause.
+        /// True between OnSleep and OnResume (or the next start), so background loops can pause.
         /// </summary>
         public static bool IsSleep { get; private set; }
 
@@ -55,6 +55,7 @@ namespace CaldaVex
         /// </summary>
         protected override async void OnStart()
         {
+            IsSleep = false;
             await BelriTorData.FillLocations();
 
             var isInOregon = await LocationCore.Inst.IsUserInOregon(OregonLocations.ListZipCodes);

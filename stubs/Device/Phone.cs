@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -35,6 +36,9 @@ namespace DeviceStandIn
         public Phone(string dataDir, IDictionary<string, string> prefs = null, (double, double)? gps = null)
         {
             DeviceState.Current = new DeviceState(dataDir) { Gps = gps };
+            // The phone's home is its data folder, so the app's documents (the SQLite file) live there.
+            Directory.CreateDirectory(Path.Combine(DeviceState.Current.DataDir, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", DeviceState.Current.DataDir);
             foreach (var kv in prefs ?? new Dictionary<string, string>())
                 Xamarin.Essentials.Preferences.Set(kv.Key, kv.Value);
         }
@@ -295,6 +299,8 @@ namespace DeviceStandIn
                     Render(sb, scroll.Content, depth);
                     return;
                 case Layout layout:
+                    if (layout.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                        sb.AppendLine($"{pad}{Add(layout)} (tap area)");
                     foreach (var child in ((IElementController)layout).LogicalChildren)
                         Render(sb, child, depth);
                     return;
