@@ -36,6 +36,17 @@ namespace Xamarin.Forms
         public static Context Context { get; private set; }
         public static bool IsInitialized { get; private set; }
 
+        /// <summary>Alert dialogs a page asked for (Page.DisplayAlert), oldest first, until answered.</summary>
+        public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
+
+        /// <summary>Answers the oldest alert, as a tap on its accept or cancel button.</summary>
+        public static void AnswerAlert(bool accept)
+        {
+            AlertArguments alert;
+            lock (Alerts) { alert = Alerts[0]; Alerts.RemoveAt(0); }
+            alert.SetResult(accept);
+        }
+
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity ?? throw new ArgumentNullException(nameof(activity));
@@ -47,6 +58,7 @@ namespace Xamarin.Forms
             DependencyService.Register<IDeserializer, Platform.Android.PropertyStore>();
             Registrar.Registered.Register(typeof(WebView), typeof(Platform.Android.WebViewRenderer));
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (page, alert) => { lock (Alerts) Alerts.Add(alert); });
             ResourceIdManager.UpdateIdValues();
             IsInitialized = true;
         }
@@ -57,6 +69,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : Activity
     {
+        private static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         private FormsApplication _app;
         private Page _shown;
         private bool _sleeping;
@@ -78,6 +91,8 @@ namespace Xamarin.Forms.Platform.Android
                 if (_app.MainPage == _shown) return;
                 _shown?.SendDisappearing();
                 _shown = _app.MainPage;
+                // A page on screen is rendered, so its alerts reach the platform (Forms holds them until then).
+                if (_shown != null) IsPlatformEnabled.SetValue(_shown, true);
                 _shown?.SendAppearing();
             }
         }

@@ -176,7 +176,15 @@ namespace DeviceStandIn
 
                 var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
                 var page = popup ?? CurrentPage(MainPage);
-                if (page == null)
+                Xamarin.Forms.Internals.AlertArguments alert;
+                lock (Xamarin.Forms.Forms.Alerts) alert = Xamarin.Forms.Forms.Alerts.FirstOrDefault();
+                if (alert != null)
+                {
+                    sb.AppendLine($"== (alert) {alert.Title} ==").AppendLine("  " + alert.Message);
+                    if (alert.Accept != null) sb.AppendLine($"  {Add(true)} (button) {alert.Accept}");
+                    sb.AppendLine($"  {Add(false)} (button) {alert.Cancel}");
+                }
+                else if (page == null)
                     sb.AppendLine("(starting...)");
                 else
                     RenderPage(sb, page, popup != null);
@@ -446,6 +454,7 @@ namespace DeviceStandIn
         {
             switch (target)
             {
+                case bool accept: Xamarin.Forms.Forms.AnswerAlert(accept); break;
                 case Button button: ((IButtonController)button).SendClicked(); break;
                 case ImageButton imageButton: ((IButtonController)imageButton).SendClicked(); break;
                 case MenuItem menuItem: ((IMenuItemController)menuItem).Activate(); break;

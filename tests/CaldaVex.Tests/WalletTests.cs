@@ -1,0 +1,64 @@
+using System.Linq;
+using DeviceStandIn;
+using Xunit;
+
+namespace CaldaVex.Tests
+{
+    public class WalletTests
+    {
+        private const string TenOff = "pushJson={\"Title\":\"10% off\",\"Description\":\"Any pre-roll\",\"Guid\":\"g1\",\"Value\":10}";
+        private const string FiveOff = "pushJson={\"Title\":\"5% off\",\"Description\":\"Glass\",\"Guid\":\"g2\",\"Value\":5}";
+
+        [Fact]
+        public void A_pushed_discount_is_kept_in_the_wallet_across_a_restart()
+        {
+            var dataDir = App.NewDataDir();
+            var phone = App.Start(dataDir);
+
+            phone.Do("push " + TenOff);
+            Assert.Contains("10% off", phone.Go("Wallet"));
+
+            phone = App.Start(dataDir);
+            var wallet = phone.Go("Wallet");
+            Assert.Contains("10% off", wallet);
+            Assert.Contains("Any pre-roll", wallet);
+        }
+
+        [Fact]
+        public void An_alert_push_posts_a_notification_whose_opening_adds_the_discount()
+        {
+            var phone = App.Start();
+
+            phone.Do("push " + FiveOff + " alertTitle=Deal alertMessage=New deal in your wallet");
+            Assert.Contains("[1] Deal: New deal in your wallet", phone.Do("notifications"));
+            Assert.DoesNotContain("5% off", phone.Go("Wallet"));
+
+            phone.Do("open 1");
+            phone.Go("Raffle Entries");
+            Assert.Contains("5% off", phone.Go("Wallet"));
+            Assert.Empty(DeviceState.Current.Notifications);
+        }
+
+        [Fact]
+        public void Delete_removes_a_discount_and_redeem_removes_one_only_after_OK()
+        {
+            var phone = App.Start();
+            phone.Do("push " + TenOff);
+            phone.Do("push " + FiveOff);
+            phone.Go("Wallet");
+
+            phone.Do("swipe " + App.N(phone.Screen(), "(swipe row)") + " right");
+            var screen = phone.Tap("Delete");
+            Assert.DoesNotContain("10% off", screen);
+
+            phone.Do("swipe " + App.N(screen, "(swipe row)") + " left");
+            Assert.Contains("Redeem 5% off?", phone.Tap("Redeem"));
+            Assert.Contains("5% off", phone.Tap("Cancel"));
+
+            phone.Tap("Redeem");
+            screen = phone.Tap("OK");
+            Assert.DoesNotContain("5% off", screen);
+            Assert.Contains("You currently do not have any discounts.", screen);
+        }
+    }
+}
