@@ -35,6 +35,8 @@ namespace DeviceStandIn
 
         public Phone(string dataDir, IDictionary<string, string> prefs = null, (double, double)? gps = null)
         {
+            // Another phone's app in this process is closed first, so it saves against its own state.
+            Android.App.Activity.Current?.Finish();
             DeviceState.Current = new DeviceState(dataDir) { Gps = gps };
             // The phone's home is its data folder, so the app's documents (the SQLite file) live there.
             Directory.CreateDirectory(Path.Combine(DeviceState.Current.DataDir, "Documents"));
