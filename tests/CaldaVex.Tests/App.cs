@@ -51,7 +51,8 @@ namespace CaldaVex.Tests
         }
 
         /// <summary>Opens the flyout item with this title.</summary>
-        public static string Go(this Phone phone, string title) => phone.Do("go " + N(phone.Do("menu"), title));
+        public static string Go(this Phone phone, string title) =>
+            phone.Do("go " + Regex.Match(phone.Do("menu"), @"\[(\d+)\] " + Regex.Escape(title) + @"( \*)?(\n|$)").Groups[1].Value);
 
         public static string Tap(this Phone phone, string text) => phone.Do("tap " + N(phone.Screen(), text));
 
