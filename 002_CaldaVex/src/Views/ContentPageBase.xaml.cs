@@ -36,7 +36,7 @@ namespace CaldaVex.Views
                  // IsBusy stays true if OnAppearing throws, because the reset is not in a finally
                  // block.
                  ViewModel.IsBusy = true;
-                 await ViewModel.OnAppearing();
+                 await ViewModel.AppearingCommand.ExecuteAsync();
                  ViewModel.IsBusy = false;
               
             }

@@ -38,7 +38,7 @@ namespace CaldaVex.Views
                 // throws, it is never reset to false.
                 ViewModel.IsBusy = true;
 
-                await ViewModel.OnAppearing();
+                await ViewModel.AppearingCommand.ExecuteAsync();
 
                 ViewModel.IsBusy = false;
             }
