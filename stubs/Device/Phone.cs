@@ -468,9 +468,9 @@ namespace DeviceStandIn
                     ((IPageController)tab).SendAppearing();
                     break;
                 case View view:
+                    // One recognised gesture per recognizer, however many taps it needs.
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
-                        for (int i = 0; i < tap.NumberOfTapsRequired; i++)
-                            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(tap, new object[] { view });
+                        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(tap, new object[] { view });
                     break;
                 default: throw new ArgumentException("that element cannot be tapped");
             }
