@@ -31,7 +31,14 @@ namespace CaldaVex.Tests
 
         public static string ServiceUrl => _serviceUrl.Value;
 
-        public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "caldavex-test-" + Guid.NewGuid().ToString("N"));
+        private static readonly Lazy<string> _dataRoot = new Lazy<string>(() =>
+        {
+            var root = Path.Combine(Path.GetTempPath(), "caldavex-tests");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            return root;
+        });
+
+        public static string NewDataDir() => Path.Combine(_dataRoot.Value, Guid.NewGuid().ToString("N"));
 
         public static Phone Start(string dataDir = null, (double, double)? gps = null, bool gpsOff = false, string serviceUrl = null, Action<DeviceState> before = null)
         {
@@ -58,6 +65,15 @@ namespace CaldaVex.Tests
 
         public static List<string> Opened => DeviceState.Current.OpenedUrls.ToList();
 
-        public static string Toast => DeviceState.Current.CurrentToast?.Text;
+        /// <summary>The toast on screen, waiting up to 10 s for one to show.</summary>
+        public static string Toast
+        {
+            get
+            {
+                for (int i = 0; i < 100 && DeviceState.Current.CurrentToast == null; i++)
+                    System.Threading.Thread.Sleep(100);
+                return DeviceState.Current.CurrentToast?.Text;
+            }
+        }
     }
 }

@@ -43,7 +43,9 @@ namespace CaldaVex.Tests
                 Assert.Contains($"DeviceId:{DeviceState.Current.Identity.DeviceId}", tags);
                 Assert.Contains("PushVersion:4.0.0.0", tags);
             }
-            Assert.Equal(2, PersistentProperties.AzurePushRegistrations.Count);
+            for (int i = 0; i < 50 && PersistentProperties.AzurePushRegistrations?.Count != 2; i++)
+                Thread.Sleep(100);
+            Assert.Equal(registrations.Select(x => (string)x["RegistrationId"]).OrderBy(x => x), PersistentProperties.AzurePushRegistrations.Select(x => x.RegistrationId).OrderBy(x => x));
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace CaldaVex.Tests
             var screen = phone.Go("Scan Code (10k Raffle)");
 
             Assert.StartsWith("== McMinnville ==", screen);
-            Assert.Null(App.Toast);
+            Assert.Null(DeviceState.Current.CurrentToast);
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace CaldaVex.Tests
             Assert.StartsWith("== McMinnville ==", phone.Tap("Ok"));
 
             Assert.Equal("raffleid:1", DeviceState.Current.NextScan);
-            Assert.Null(App.Toast);
+            Assert.Null(DeviceState.Current.CurrentToast);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System.Linq;
+using CaldaVex.Core;
+using CaldaVex.Models;
 using DeviceStandIn;
 using Xunit;
 
@@ -9,6 +11,15 @@ namespace CaldaVex.Tests
         private const string TenOff = "pushJson={\"Title\":\"10% off\",\"Description\":\"Any pre-roll\",\"Guid\":\"g1\",\"Value\":10}";
         private const string FiveOff = "pushJson={\"Title\":\"5% off\",\"Description\":\"Glass\",\"Guid\":\"g2\",\"Value\":5}";
 
+        /// <summary>The wallet's discounts in the phone's database, once there are this many.</summary>
+        private static int SavedDiscounts(int count)
+        {
+            var saved = 0;
+            for (int i = 0; i < 100 && saved != count; i++, System.Threading.Thread.Sleep(100))
+                saved = new LocalDatabase().TryGet<Discount>().Result.Count();
+            return saved;
+        }
+
         [Fact]
         public void A_pushed_discount_is_kept_in_the_wallet_across_a_restart()
         {
@@ -16,6 +27,7 @@ namespace CaldaVex.Tests
             var phone = App.Start(dataDir);
 
             phone.Do("push " + TenOff);
+            Assert.Equal(1, SavedDiscounts(1));
             Assert.Contains("10% off", phone.Go("Wallet"));
 
             phone = App.Start(dataDir);
@@ -34,7 +46,8 @@ namespace CaldaVex.Tests
             Assert.DoesNotContain("5% off", phone.Go("Wallet"));
 
             phone.Do("open 1");
-            phone.Go("Raffle Entries");
+            Assert.Equal(1, SavedDiscounts(1));
+            phone.Go("McMinnville");
             Assert.Contains("5% off", phone.Go("Wallet"));
             Assert.Empty(DeviceState.Current.Notifications);
         }
@@ -45,6 +58,7 @@ namespace CaldaVex.Tests
             var phone = App.Start();
             phone.Do("push " + TenOff);
             phone.Do("push " + FiveOff);
+            Assert.Equal(2, SavedDiscounts(2));
             phone.Go("Wallet");
 
             phone.Do("swipe " + App.N(phone.Screen(), "(swipe row)") + " right");
