@@ -123,17 +123,19 @@ namespace DeviceStandIn
             return Screen();
         }
 
-        /// <summary>Waits until no loading popup shows and the screen stops changing (at most 20 s).</summary>
+        /// <summary>Waits until no loading popup shows and the screen has not changed for 0.6 s (at most 20 s).</summary>
         public void Settle(Func<bool> until)
         {
             var deadline = DateTime.Now.AddSeconds(20);
             string last = null;
+            var unchanged = 0;
             while (DateTime.Now < deadline)
             {
                 Thread.Sleep(150);
                 var loading = PopupNavigation.Instance.PopupStack.Any(p => p.GetType().Name == "LoadingViewPopup");
                 var now = Screen();
-                if (!loading && until() && now == last)
+                unchanged = now == last ? unchanged + 1 : 0;
+                if (!loading && until() && unchanged >= 4)
                     return;
                 last = now;
             }
@@ -264,7 +266,7 @@ namespace DeviceStandIn
                     sb.AppendLine($"{pad}{Add(editor)} (editor) {editor.Text}");
                     return;
                 case Picker picker:
-                    var items = picker.ItemsSource?.Cast<object>().Select(x => picker.ItemDisplayBinding == null ? x?.ToString() : x?.ToString()).ToList() ?? picker.Items.ToList();
+                    var items = picker.ItemsSource?.Cast<object>().Select(x => x?.ToString()).ToList() ?? picker.Items.ToList();
                     sb.AppendLine($"{pad}{Add(picker)} (picker) {picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? items[picker.SelectedIndex] : "-")} of [{string.Join(" | ", items.Select((x, i) => $"{i}: {x}"))}]");
                     return;
                 case DatePicker datePicker:
@@ -294,13 +296,12 @@ namespace DeviceStandIn
                 case SwipeView swipe:
                     RenderSwipe(sb, swipe, depth);
                     return;
-                case Image image:
-                    var matrix = image.GetType().GetProperty("Matrix")?.GetValue(image);
-                    if (matrix != null)
-                        sb.AppendLine($"{pad}(QR code {image.GetType().GetProperty("BarcodeValue")?.GetValue(image)}, {matrix.GetType().GetProperty("Width")?.GetValue(matrix)}x{matrix.GetType().GetProperty("Height")?.GetValue(matrix)})");
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView barcode:
+                    if (barcode.Matrix != null)
+                        sb.AppendLine($"{pad}(QR code {barcode.BarcodeValue}, {barcode.Matrix.Width}x{barcode.Matrix.Height})");
                     return;
-                case View view when view.GetType().FullName == "Xamarin.Forms.Maps.Map":
-                    RenderMap(sb, view, pad);
+                case Xamarin.Forms.Maps.Map map:
+                    RenderMap(sb, map, pad);
                     return;
                 case ContentView contentView:
                     Render(sb, contentView.Content, depth);
@@ -404,13 +405,11 @@ namespace DeviceStandIn
             }
         }
 
-        private static void RenderMap(StringBuilder sb, View map, string pad)
+        private static void RenderMap(StringBuilder sb, Xamarin.Forms.Maps.Map map, string pad)
         {
-            var region = map.GetType().GetProperty("VisibleRegion").GetValue(map);
-            var center = region?.GetType().GetProperty("Center").GetValue(region);
-            var pins = ((IEnumerable)map.GetType().GetProperty("Pins").GetValue(map)).Cast<object>()
-                .Select(p => p.GetType().GetProperty("Label").GetValue(p) + " at " + p.GetType().GetProperty("Position").GetValue(p));
-            sb.AppendLine($"{pad}(map) centre {(center == null ? "-" : FormattableString.Invariant($"{center.GetType().GetProperty("Latitude").GetValue(center)},{center.GetType().GetProperty("Longitude").GetValue(center)}"))}; pins: {string.Join("; ", pins)}");
+            var center = map.VisibleRegion?.Center;
+            var pins = map.Pins.Select(p => p.Label + " at " + p.Position);
+            sb.AppendLine($"{pad}(map) centre {(center == null ? "-" : FormattableString.Invariant($"{center.Value.Latitude},{center.Value.Longitude}"))}; pins: {string.Join("; ", pins)}");
         }
 
         private string Notifications()

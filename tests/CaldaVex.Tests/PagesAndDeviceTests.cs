@@ -43,7 +43,8 @@ namespace CaldaVex.Tests
         {
             var phone = App.Start();
 
-            Assert.Contains("showing: http://communityforum.example/", Open(phone, new SocialPage()));
+            Open(phone, new SocialPage());
+            Assert.True(phone.WaitFor("showing: http://communityforum.example/"));
             Assert.Contains("showing: https://vendor-board.example/drop-wall/dispensary", Open(phone, new HotDropsPage()));
         }
 

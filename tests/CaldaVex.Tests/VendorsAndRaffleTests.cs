@@ -28,11 +28,14 @@ namespace CaldaVex.Tests
         {
             var phone = App.Start();
             phone.Do("scan raffleid:1:2");
-            Assert.Contains("Please enter your name.", phone.Go("Scan Code (10k Raffle)"));
+            phone.Go("Scan Code (10k Raffle)");
+            Assert.True(phone.WaitFor("Please enter your name."));
             phone.Do("type 1 Jane Doe");
-            Assert.Contains("Please enter either your email.", phone.Tap("OK"));
+            phone.Tap("OK");
+            Assert.True(phone.WaitFor("Please enter either your email."));
             phone.Do("type 1 jane@example.com");
-            Assert.Contains("Please enter either your phone number.", phone.Tap("OK"));
+            phone.Tap("OK");
+            Assert.True(phone.WaitFor("Please enter either your phone number."));
             phone.Do("type 1 555 0100");
             phone.Tap("OK");
             Assert.Equal("You've entered 2 raffles!", App.Toast);
