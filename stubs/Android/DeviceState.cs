@@ -51,6 +51,9 @@ namespace DeviceStandIn
         /// <summary>What the camera sees on the next scan; null cancels the scan.</summary>
         public string NextScan { get; set; }
 
+        /// <summary>The phone's locale; the device runs the app in its culture.</summary>
+        public string Locale { get; set; } = "en-US";
+
         public string Clipboard { get; set; }
         public bool HasInternet { get; set; } = true;
 

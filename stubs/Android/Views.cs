@@ -1,6 +1,6 @@
 // Stand-in for Android.Graphics.Color, Android.Views, Android.Widget (TextView, Toast),
 // AndroidX.CardView, Android.Webkit and AndroidX.Core.App.NotificationCompat. Layouts come from
-// Resources/layout/NAME.xml beside the app; a shown Toast goes to DeviceState.Toasts/CurrentToast.
+// Resources/layout/NAME.xml and android_asset files from Assets/ beside the app; a shown Toast goes to DeviceState.Toasts/CurrentToast.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -195,8 +195,11 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
-            var refused = url.StartsWith("file:") && !url.StartsWith("file:///android_asset/") && !Settings.AllowFileAccess;
-            (Url, Data, Error) = (url, null, refused ? "net::ERR_ACCESS_DENIED" : null);
+            const string assets = "file:///android_asset/";
+            var refused = url.StartsWith("file:") && !url.StartsWith(assets) && !Settings.AllowFileAccess;
+            // An asset is a file of the app's Assets folder, beside the app.
+            var missing = url.StartsWith(assets) && !File.Exists(Path.Combine(AppContext.BaseDirectory, "Assets", url.Substring(assets.Length).Split('?')[0]));
+            (Url, Data, Error) = (url, null, refused ? "net::ERR_ACCESS_DENIED" : missing ? "net::ERR_FILE_NOT_FOUND" : null);
         }
 
         public void LoadData(string data, string mimeType, string encoding) => (Url, Data, Error) = ("data:" + (mimeType ?? "text/html"), data, null);

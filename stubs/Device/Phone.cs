@@ -25,6 +25,8 @@ namespace DeviceStandIn
         private readonly HashSet<object> _openSwipes = new HashSet<object>();
         private readonly Dictionary<object, SwipeDirection> _swipeSides = new Dictionary<object, SwipeDirection>();
         private List<object> _menu = new List<object>();
+        // The list that Add numbers into: the screen's elements, or the menu's.
+        private List<object> _numbering;
 
         private class Row
         {
@@ -53,6 +55,9 @@ namespace DeviceStandIn
         /// <summary>Launches the app's MainLauncher activity and waits until its first page shows.</summary>
         public void Start()
         {
+            var culture = CultureInfo.GetCultureInfo(DeviceState.Current.Locale);
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
             Assembly.Load(AppAssembly);
             Android.App.Activity.Launch();
             Settle(() => MainPage != null);
@@ -174,6 +179,7 @@ namespace DeviceStandIn
             lock (Xamarin.Forms.Forms.UiLock)
             {
                 _targets.Clear();
+                _numbering = _targets;
                 var sb = new StringBuilder();
                 if (DeviceState.Current.QuitRequested)
                     return "(the app has quit)";
@@ -232,8 +238,8 @@ namespace DeviceStandIn
 
         private string Add(object target)
         {
-            _targets.Add(target);
-            return $"[{_targets.Count}]";
+            _numbering.Add(target);
+            return $"[{_numbering.Count}]";
         }
 
         private static string Source(ImageSource source) => source is FileImageSource file ? file.File : source?.ToString() ?? "";
@@ -300,6 +306,9 @@ namespace DeviceStandIn
                     if (barcode.Matrix != null)
                         sb.AppendLine($"{pad}(QR code {barcode.BarcodeValue}, {barcode.Matrix.Width}x{barcode.Matrix.Height})");
                     return;
+                case Image image:
+                    sb.AppendLine($"{pad}(image) {Source(image.Source)}");
+                    return;
                 case Xamarin.Forms.Maps.Map map:
                     RenderMap(sb, map, pad);
                     return;
@@ -323,7 +332,11 @@ namespace DeviceStandIn
             var url = (webView.Source as UrlWebViewSource)?.Url;
             sb.AppendLine($"{pad}(web view) {url}");
             if (Xamarin.Forms.Platform.Android.Platform.GetOrCreateRenderer(webView) is Xamarin.Forms.Platform.Android.WebViewRenderer renderer && renderer.Control != null)
+            {
                 sb.AppendLine($"{pad}  showing: {renderer.Control.Url ?? renderer.Control.Data}");
+                if (renderer.Control.Error != null)
+                    sb.AppendLine($"{pad}  error: {renderer.Control.Error}");
+            }
         }
 
         private void RenderList(StringBuilder sb, ListView list, int depth)
@@ -425,17 +438,30 @@ namespace DeviceStandIn
             lock (Xamarin.Forms.Forms.UiLock)
             {
                 _menu.Clear();
+                _numbering = _menu;
                 var sb = new StringBuilder("== menu ==\n");
                 if (MainPage is Shell shell)
                 {
+                    RenderFlyoutTemplate(sb, shell, shell.FlyoutHeaderTemplate);
                     foreach (var item in shell.Items.Where(x => x.IsVisible && x.FlyoutItemIsVisible))
                     {
                         var menuItem = MenuItemOf(item);
                         _menu.Add((object)menuItem ?? item);
                         sb.AppendLine($"[{_menu.Count}] {menuItem?.Text ?? item.Title}{(item == shell.CurrentItem ? " *" : "")}");
                     }
+                    RenderFlyoutTemplate(sb, shell, shell.FlyoutFooterTemplate);
                 }
                 return sb.ToString().TrimEnd();
+            }
+        }
+
+        // The flyout's header or footer, made from the shell's template as the platform's flyout does.
+        private void RenderFlyoutTemplate(StringBuilder sb, Shell shell, DataTemplate template)
+        {
+            if (template?.CreateContent() is View view)
+            {
+                view.BindingContext = shell.BindingContext;
+                Render(sb, view, 0);
             }
         }
 
@@ -447,8 +473,10 @@ namespace DeviceStandIn
             var target = _menu[n - 1];
             if (target is MenuItem menuItem)
                 ((IMenuItemController)menuItem).Activate();
+            else if (target is ShellItem shellItem)
+                ((Shell)MainPage).CurrentItem = shellItem;
             else
-                ((Shell)MainPage).CurrentItem = (ShellItem)target;
+                Tap(target);
         }
 
         private void Tap(object target)

@@ -21,6 +21,17 @@ namespace CaldaVex.Tests
             Assert.DoesNotContain("Vendor\n", menu + "\n");
         }
 
+        [Fact]
+        public void Raffle_terms_button_in_the_menu_footer_opens_the_terms_address()
+        {
+            var phone = App.Start();
+
+            var menu = phone.Do("menu");
+            Assert.StartsWith("== menu ==\n(image) location_banner.png", menu);
+            phone.Do("go " + App.N(menu, "Raffle terms and conditions"));
+            Assert.Contains("https://www.raffle-terms.example/10k-giveaway", App.Opened);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

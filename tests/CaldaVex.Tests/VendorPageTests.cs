@@ -44,6 +44,7 @@ namespace CaldaVex.Tests
             phone.Go("Vendor");
             var pdf = Path.Combine(DeviceState.Current.DataDir, "files", "Cache", "QOH-report.pdf");
             Assert.True(phone.WaitFor("showing: file:///android_asset/pdfjs/web/viewer.html?file=file:///" + System.Net.WebUtility.UrlEncode(pdf)));
+            Assert.DoesNotContain("error: net::", phone.Screen());
             var text = Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
             Assert.StartsWith("%PDF", text);
             Assert.Contains(@"\(3\) Sour Diesel 3.5g", text);
