@@ -446,8 +446,7 @@ namespace DeviceStandIn
                     foreach (var item in shell.Items.Where(x => x.IsVisible && x.FlyoutItemIsVisible))
                     {
                         var menuItem = MenuItemOf(item);
-                        _menu.Add((object)menuItem ?? item);
-                        sb.AppendLine($"[{_menu.Count}] {menuItem?.Text ?? item.Title}{(item == shell.CurrentItem ? " *" : "")}");
+                        sb.AppendLine($"{Add((object)menuItem ?? item)} {menuItem?.Text ?? item.Title}{(item == shell.CurrentItem ? " *" : "")}");
                     }
                     RenderFlyoutTemplate(sb, shell, shell.FlyoutFooterTemplate);
                 }
