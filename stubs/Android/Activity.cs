@@ -131,22 +131,35 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
+        // The phone's pending intents: one per request code, activity and flags.
+        private static readonly Dictionary<(DeviceState, int, Type, PendingIntentFlags), PendingIntent> Made = new Dictionary<(DeviceState, int, Type, PendingIntentFlags), PendingIntent>();
+        private (DeviceState, int, Type, PendingIntentFlags) _key;
         private Intent _intent;
         private PendingIntentFlags _flags;
         private bool _sent;
 
+        // As on Android, asking again with the same request code, activity and flags gives the one already made, with its extras unless UpdateCurrent.
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
             if (DeviceState.Current.SdkInt >= 31 && (flags & (PendingIntentFlags.Immutable | PendingIntentFlags.Mutable)) == 0)
                 throw new ArgumentException("Targeting S+ requires FLAG_IMMUTABLE or FLAG_MUTABLE");
-            return new PendingIntent { _intent = new Intent(intent), _flags = flags };
+            var key = (DeviceState.Current, requestCode, intent.Component, flags & ~PendingIntentFlags.UpdateCurrent);
+            lock (Made)
+            {
+                if (!Made.TryGetValue(key, out var made))
+                    Made[key] = made = new PendingIntent { _key = key, _intent = new Intent(intent), _flags = flags };
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                    made._intent = new Intent(intent);
+                return made;
+            }
         }
 
-        // Starts the activity with a copy of the intent; a OneShot one only once.
+        // Starts the activity with a copy of the intent; a OneShot one only once, and it is then forgotten.
         public void Send()
         {
             if (_sent && _flags.HasFlag(PendingIntentFlags.OneShot)) throw new InvalidOperationException("PendingIntent canceled (OneShot, already sent)");
             _sent = true;
+            if (_flags.HasFlag(PendingIntentFlags.OneShot)) lock (Made) Made.Remove(_key);
             Activity.Start(new Intent(_intent));
         }
     }

@@ -135,8 +135,15 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
+        private long _longVersionCode;
         public string PackageName, VersionName;
-        public long LongVersionCode;
+        public int VersionCode;
+        // Added in API 28: below it the method is missing.
+        public long LongVersionCode
+        {
+            get => DeviceState.Current.SdkInt >= 28 ? _longVersionCode : throw new MissingMethodException("PackageInfo", "getLongVersionCode");
+            set => _longVersionCode = value;
+        }
     }
 
     public class PackageManager : Java.Lang.Object
@@ -150,7 +157,7 @@ namespace Android.Content.PM
         {
             var m = AppManifest.Load();
             if (packageName != m.Package) throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = m.Package, VersionName = m.VersionName, LongVersionCode = m.VersionCode };
+            return new PackageInfo { PackageName = m.Package, VersionName = m.VersionName, VersionCode = (int)m.VersionCode, LongVersionCode = m.VersionCode };
         }
 
         public IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags) => new List<PackageInfo> { GetPackageInfo(AppManifest.Load().Package, flags) };
@@ -263,6 +270,6 @@ namespace AndroidX.Core.Content.PM
 {
     public static class PackageInfoCompat
     {
-        public static long GetLongVersionCode(PackageInfo info) => info.LongVersionCode;
+        public static long GetLongVersionCode(PackageInfo info) => DeviceState.Current.SdkInt >= 28 ? info.LongVersionCode : info.VersionCode;
     }
 }

@@ -159,7 +159,7 @@ namespace Xamarin.Forms.Maps
 
     /// <summary>
     /// Reverse geocoding from a built-in table: a position is answered with the nearest place's
-    /// address, "City, ST ZIP, USA".
+    /// address, "City, ST ZIP, USA"; one over 100 km from every place (out at sea) has none.
     /// </summary>
     public class Geocoder
     {
@@ -193,7 +193,7 @@ namespace Xamarin.Forms.Maps
         public Task<IEnumerable<string>> GetAddressesForPositionAsync(Position position)
         {
             var nearest = Places.OrderBy(p => Distance.Between(p.Position, position).Meters).First();
-            IEnumerable<string> addresses = new[] { $"{nearest.City}, {nearest.State} {nearest.Zip}, USA" };
+            IEnumerable<string> addresses = Distance.Between(nearest.Position, position).Meters > 100000 ? new string[0] : new[] { $"{nearest.City}, {nearest.State} {nearest.Zip}, USA" };
             return Task.FromResult(addresses);
         }
     }

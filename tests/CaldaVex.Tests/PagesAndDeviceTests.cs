@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using CaldaVex.Base;
+using CaldaVex.Misc;
 using CaldaVex.Views;
 using DeviceStandIn;
 using WelleZa;
@@ -106,6 +108,31 @@ namespace CaldaVex.Tests
             Assert.Equal("Jane's phone", info.GetDeviceName());
             Assert.Equal(new Version(1, 0, 0), info.GetVersion());
             Assert.Equal(1, info.GetBuildNumber());
+            DeviceState.Current.SdkInt = 27;
+            Assert.Equal(1, info.GetBuildNumber());
+        }
+
+        [Fact]
+        public void The_CSV_converter_counts_the_entries_against_a_number_parameter()
+        {
+            Assert.Equal(true, new CSVMaxSizeConverter().Convert("a,b,c", typeof(int), 3, CultureInfo.InvariantCulture));
+            Assert.Equal(false, new CSVMaxSizeConverter().Convert("a,b,c", typeof(int), 4, CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void A_report_that_failed_to_load_is_fetched_again_when_its_address_is_set_again()
+        {
+            var phone = App.Start();
+            var url = App.ServiceUrl + "caldavexapi/no-such-report";
+            var webView = new WebView { Source = url };
+
+            Open(phone, new ContentPage { Content = webView });
+            Assert.Equal("Error loading PDF", App.Toast);
+            DeviceState.Current.CurrentToast = null;
+            lock (Xamarin.Forms.Forms.UiLock)
+                webView.Source = url;
+
+            Assert.Equal("Error loading PDF", App.Toast);
         }
     }
 }

@@ -49,6 +49,41 @@ namespace CaldaVex.Tests
         }
 
         [Fact]
+        public void A_registration_that_failed_is_made_at_the_next_start()
+        {
+            var dataDir = App.NewDataDir();
+            var hub = App.ServiceUrl;
+            Environment.SetEnvironmentVariable("NOTIFICATION_HUB_ENDPOINT", "http://127.0.0.1:1/");
+            try
+            {
+                Assert.True(App.Start(dataDir).WaitFor("An unintended error occurred."));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("NOTIFICATION_HUB_ENDPOINT", hub);
+            }
+
+            App.Start(dataDir);
+            Assert.Equal(2, DeviceRegistrations(x => x.Count == 2).Count);
+        }
+
+        [Fact]
+        public void Settings_leave_out_a_registered_store_that_is_no_longer_listed()
+        {
+            var phone = App.Start();
+            for (int i = 0; i < 100 && PersistentProperties.AzurePushRegistrations?.Count != 2; i++)
+                Thread.Sleep(100);
+            var registrations = PersistentProperties.AzurePushRegistrations;
+            registrations.ForEach(x => x.Tags = x.Tags.Append("LocationGuid:00000000-0000-0000-0000-000000000000").ToList());
+            PersistentProperties.AzurePushRegistrations = registrations;
+
+            var settings = phone.Go("Settings");
+
+            Assert.Contains("Astoria", settings);
+            Assert.DoesNotContain("An unintended error occurred.", settings);
+        }
+
+        [Fact]
         public void Unticking_a_store_and_saving_registers_without_it_and_settings_keep_it_after_a_restart()
         {
             var dataDir = App.NewDataDir();
@@ -136,6 +171,9 @@ namespace CaldaVex.Tests
             Assert.Equal(100, left.Count);
             Assert.Equal(100, left.Select(x => x.PnsHandle).Distinct().Count());
             Assert.Contains(tag, (await AzureNotificationHub.GetRegistrationsForPNS(service, "handle-0")).Single().Tags);
+
+            await AzureNotificationHub.DeleteAllRegistrations(service);
+            Assert.Empty(await AzureNotificationHub.GetRegistrations(service));
         }
     }
 }

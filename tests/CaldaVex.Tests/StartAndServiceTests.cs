@@ -44,6 +44,14 @@ namespace CaldaVex.Tests
         }
 
         [Fact]
+        public void App_at_a_place_without_an_address_shows_the_invalid_location_page()
+        {
+            var phone = App.Start(gps: (45.0, -130.0));
+
+            Assert.Contains("This app can only be used in the state of Oregon!", phone.Screen());
+        }
+
+        [Fact]
         public async Task Service_calls_return_the_data_filtered_by_store_vendor_and_par_level()
         {
             App.Start();

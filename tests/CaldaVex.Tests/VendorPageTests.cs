@@ -69,6 +69,12 @@ namespace CaldaVex.Tests
             var invoices = phone.Tap("(tab) Invoice Logs");
             Assert.Contains("May flower order", invoices);
             Assert.Contains("500.00", invoices);
+
+            phone.Tap("(tab) Par Levels");
+            phone.Tap("delete_icon");
+            phone.Tap("OK");
+            phone.Do("tap " + App.N(phone.Screen(), "icon_about.png"));
+            Assert.Equal("Error loading vendor...", App.Toast);
         }
 
         [Fact]

@@ -41,15 +41,18 @@ namespace CaldaVex.Tests
         {
             var phone = App.Start();
 
+            phone.Do("push " + TenOff + " alertTitle=Deal alertMessage=Pre-roll deal");
             phone.Do("push " + FiveOff + " alertTitle=Deal alertMessage=New deal in your wallet");
-            Assert.Contains("[1] Deal: New deal in your wallet", phone.Do("notifications"));
+            Assert.Contains("[2] Deal: New deal in your wallet", phone.Do("notifications"));
             Assert.DoesNotContain("5% off", phone.Go("Wallet"));
 
-            phone.Do("open 1");
+            phone.Do("open 2");
             Assert.Equal(1, SavedDiscounts(1));
             phone.Go("McMinnville");
-            Assert.Contains("5% off", phone.Go("Wallet"));
-            Assert.Empty(DeviceState.Current.Notifications);
+            var wallet = phone.Go("Wallet");
+            Assert.Contains("5% off", wallet);
+            Assert.DoesNotContain("10% off", wallet);
+            Assert.Single(DeviceState.Current.Notifications);
         }
 
         [Fact]

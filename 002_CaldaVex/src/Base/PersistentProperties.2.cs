@@ -107,13 +107,11 @@ namespace CaldaVex.Base
         {
             get
             {
-                // Stored as JSON text rather than through SetVersion, so it must be read back with
-                // JsonConvert.
-                return JsonConvert.DeserializeObject<Version>(GetString(PersistentPropertyKeys.PushRegistrationVersion));
+                return GetVersion(PersistentPropertyKeys.PushRegistrationVersion);
             }
             set
             {
-                SetString(PersistentPropertyKeys.PushRegistrationVersion, JsonConvert.SerializeObject(value));
+                SetVersion(PersistentPropertyKeys.PushRegistrationVersion, value);
             }
         }
 

@@ -122,8 +122,8 @@ namespace CaldaVex.Location
             if(location == null) return false;
             var address = await ReverseGeocodeCurrentLocation(new Position(location.Latitude, location.Longitude));
             // This is a substring match on the whole address text, so a listed code could also
-            // match digits in a street number.
-            return listZipCodes.Any(x => address.Contains(x));
+            // match digits in a street number; no address gives false.
+            return address != null && listZipCodes.Any(x => address.Contains(x));
         }
 
         /// <summary>

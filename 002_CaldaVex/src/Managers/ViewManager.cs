@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -102,9 +103,8 @@ namespace CaldaVex.Managers
                         pages.Add(page);
                     }
                 }
-                // ForEach with an async lambda does not await the removals, so this task can
-                // finish before the popups are gone.
-                pages.ForEach(async b => await PopupNavigation.Instance.RemovePageAsync(b));
+                // Every removal is awaited, so this task finishes once the popups are gone.
+                await Task.WhenAll(pages.Select(b => PopupNavigation.Instance.RemovePageAsync(b)));
             });
         }
 

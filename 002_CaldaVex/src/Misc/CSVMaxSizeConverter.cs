@@ -35,7 +35,7 @@ namespace CaldaVex.Misc
                     }
                 }
             }
-            else if (targetType == typeof(int) && int.TryParse((string)parameter, out int number))
+            else if (targetType == typeof(int) && int.TryParse(parameter?.ToString(), out int number))
             {
                 return ValueSplit.Length >= number;
             }

@@ -1,6 +1,7 @@
 using CaldaVex.CallaTix;
 using CaldaVex.ViewModels;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,13 +13,18 @@ namespace CaldaVex.Views
         public AboutPage() : base(null)
         {
             InitializeComponent();
-            // The loop is never awaited and never ends, so it runs for the page's lifetime.
-            _ = AutoLoop();
+            // The loop runs while the page is shown: each appearing starts it and the next
+            // disappearing ends it.
+            Appearing += (s, e) => { _autoLoop = new CancellationTokenSource(); _ = AutoLoop(); };
+            Disappearing += (s, e) => _autoLoop?.Cancel();
         }
+
+        private CancellationTokenSource _autoLoop;
 
         private async Task AutoLoop()
         {
-            while (true)
+            var token = _autoLoop.Token;
+            while (!token.IsCancellationRequested)
             {
                 try
                 {

@@ -24,8 +24,8 @@ namespace CaldaVex.Views
         }
 
         /// <summary>
-        /// async void so the page event can await the view model; exceptions from OnAppearing are
-        /// not caught here.
+        /// async void so the page event can await the view model; exceptions from OnAppearing go
+        /// to ExceptionCore.
         /// </summary>
         protected override async void OnAppearing()
         {
@@ -33,11 +33,21 @@ namespace CaldaVex.Views
 
             if (ViewModel != null)
             {
-                 // IsBusy stays true if OnAppearing throws, because the reset is not in a finally
-                 // block.
+                 // IsBusy is reset in a finally block, so it does not stay true if OnAppearing
+                 // throws.
                  ViewModel.IsBusy = true;
-                 await ViewModel.AppearingCommand.ExecuteAsync();
-                 ViewModel.IsBusy = false;
+                 try
+                 {
+                     await ViewModel.AppearingCommand.ExecuteAsync();
+                 }
+                 catch (System.Exception ex)
+                 {
+                     CaldaVex.Base.ExceptionCore.SubmitUnhandledException?.Invoke(ex, true);
+                 }
+                 finally
+                 {
+                     ViewModel.IsBusy = false;
+                 }
               
             }
         }

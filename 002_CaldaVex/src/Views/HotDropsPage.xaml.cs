@@ -7,7 +7,7 @@ namespace CaldaVex.Views
     public partial class HotDropsPage : ContentPageBase
     {
         public HotDropsPage()
-            : base(new SocialPageViewModel())
+            : base(new HotDropsPageViewModel())
         {
             InitializeComponent();
             // Must run after InitializeComponent so this address replaces the XAML Source; set

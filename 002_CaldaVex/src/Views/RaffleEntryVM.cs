@@ -68,12 +68,10 @@ namespace CaldaVex.Views
 
                         }
                     });
-
-                    // Set inside the location loop, so the list is only published when at least
-                    // one location exists; an empty location list leaves RaffleEntries unchanged
-                    // even though true is returned.
-                    RaffleEntries = result;
                 });
+
+                // Published once, after every location has been matched.
+                RaffleEntries = result;
 
 
                 return true;

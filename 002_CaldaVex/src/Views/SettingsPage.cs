@@ -157,8 +157,8 @@ namespace CaldaVex.Views
             var locations = Injection.Resolve<ILocationData>().GetLocationList();
             // Tags of the form "LocationGuid:<guid>" become rows; the part after the first colon
             // is matched to a location by GUID. A tag whose GUID is not in the location list
-            // throws on the Name lookup.
-            AlertTemplateRegistration.ListTagLocationNames = AlertTemplateRegistration.Tags.Where(x => x.Contains("LocationGuid")).Select(x => new LocationPushEnabled()
+            // gets no row.
+            AlertTemplateRegistration.ListTagLocationNames = AlertTemplateRegistration.Tags.Where(x => x.Contains("LocationGuid") && locations.Any(y => y.GUID == x.Split(':')[1])).Select(x => new LocationPushEnabled()
             {
                 GUID = x.Split(':')[1], 
                 LocationName = locations.FirstOrDefault(y => y.GUID == x.Split(':')[1]).Name, 

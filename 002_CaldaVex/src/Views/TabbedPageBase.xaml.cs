@@ -34,13 +34,21 @@ namespace CaldaVex.Views
 
             if (ViewModel != null)
             {
-                // IsBusy stays true until the view model's OnAppearing completes; if that call
-                // throws, it is never reset to false.
+                // IsBusy stays true until the view model's OnAppearing completes; a failure goes
+                // to ExceptionCore and IsBusy is reset all the same.
                 ViewModel.IsBusy = true;
-
-                await ViewModel.AppearingCommand.ExecuteAsync();
-
-                ViewModel.IsBusy = false;
+                try
+                {
+                    await ViewModel.AppearingCommand.ExecuteAsync();
+                }
+                catch (Exception ex)
+                {
+                    ExceptionCore.SubmitUnhandledException?.Invoke(ex, true);
+                }
+                finally
+                {
+                    ViewModel.IsBusy = false;
+                }
             }
         }
     }

@@ -101,7 +101,7 @@ namespace CaldaVex.Views
             var refreshButton = new Button();
             refreshButton.SetBinding(Button.CommandProperty, nameof(VendorPageVM.RefreshParLevelsCommand));
 
-            var parLevelsList = new ListView { VerticalOptions = LayoutOptions.FillAndExpand };
+            var parLevelsList = new ListView { VerticalOptions = LayoutOptions.FillAndExpand, ItemTemplate = LoadDataTemplate() };
             var parLevelsLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -136,7 +136,7 @@ namespace CaldaVex.Views
             var refreshButton = new Button();
             refreshButton.SetBinding(Button.CommandProperty, nameof(VendorPageVM.RefreshPaymentLogsCommand));
 
-            var paymentLogsList = new ListView { VerticalOptions = LayoutOptions.FillAndExpand };
+            var paymentLogsList = new ListView { VerticalOptions = LayoutOptions.FillAndExpand, ItemTemplate = CreatePaymentLogTemplate() };
             var paymentLogsLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,

@@ -149,7 +149,7 @@ namespace CaldaVex.Views
                 {
                     var vendor = PersistentProperties.ListVendors.FirstOrDefault(x => x.Name == SelectedVendor);
 
-                    if (vendor == null)
+                    if (vendor == null || SelectedLocation == null)
                     {
                         return;
                     }
@@ -200,7 +200,7 @@ namespace CaldaVex.Views
                     var vendors = await CaldaVexApi.GetVendors("PARENT_COMPANY_ID");
                     // The vendor is looked up again from the server on every call, matching names
                     // trimmed and lower-cased instead of against the device cache.
-                    vendor = vendors.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor.Trim().ToLower());
+                    vendor = vendors?.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor?.Trim().ToLower());
 
                     if (vendor != null)
                     {
@@ -299,7 +299,7 @@ namespace CaldaVex.Views
                 var ListVendors = await CaldaVexApi.GetVendors("PARENT_COMPANY_ID");
                 // The same trimmed, case-insensitive match as ViewProducts; the first match wins
                 // when names collide.
-                vendor = ListVendors.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor.Trim().ToLower());
+                vendor = ListVendors?.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor.Trim().ToLower());
                 if (vendor != null)
                 {
                     var defs = await CaldaVexApi.GetParLevelDefs(vendor.VendorId, SelectedLocation.GUID);
@@ -326,7 +326,7 @@ namespace CaldaVex.Views
                 await CaldaVexApi.GetVendors("PARENT_COMPANY_ID").ContinueWith(async vendorsTask =>
                 {
                     // The continuation runs whether or not the fetch succeeded; reading Result
-                    // after a failed fetch rethrows that failure inside this continuation.
+                    // after a failed fetch rethrows that failure, and Unwrap hands it on.
                     if (vendorsTask.IsCompleted && vendorsTask.Result != null)
                     {
                         var vendors = vendorsTask.Result;
@@ -347,7 +347,7 @@ namespace CaldaVex.Views
                             Injection.Resolve<IToast>().ShowToastError("Vendor not found...", ToastLength.Long);
                         }
                     }
-                });
+                }).Unwrap();
             }));
         }
 

@@ -15,9 +15,9 @@ namespace ToolsetCore.Azure
 			// An empty tag turns off tag filtering, so every registration in the hub is fetched.
 			var registrations = await GetRegistrations(service, "");
 
-			// ForEach with an async lambda does not wait for the deletes, so this method can
-			// return before they have finished and their exceptions are not seen here.
-			registrations.ToList().ForEach(async x => await DeleteRegistration(service, x.RegistrationId));
+			// Every delete is awaited, so this method returns once they have finished and their
+			// exceptions reach the caller.
+			await Task.WhenAll(registrations.Select(x => DeleteRegistration(service, x.RegistrationId)));
 		}
 
 		public static async Task DeleteDuplicateRegistrations(DeployableServices service)

@@ -79,8 +79,8 @@ namespace CaldaVex.Android
             catch (Exception e)
             {
                 // Any failure while handling a push is shown to the user rather than thrown, so it
-                // cannot break the messaging service.
-                Injection.Resolve<IToast>().ShowToastError(e.Message, ToastLength.Long);
+                // cannot break the messaging service; the toast is shown from the main thread.
+                Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() => Injection.Resolve<IToast>().ShowToastError(e.Message, ToastLength.Long));
             }
         }
 
@@ -92,9 +92,12 @@ namespace CaldaVex.Android
             if(!string.IsNullOrEmpty(json))
                 intent.PutExtra(PushNotificationConstants.NOTIFICATION_JSON_KEY, json);
 
+            // A random ID means each alert is added as its own notification instead of replacing
+            // an earlier one; as the request code it gives each alert its own pending intent.
+            var id = new Random().Next();
             // OneShot lets the intent be used just once; Immutable means the system cannot change
             // its extras.
-            var pendingIntent = global::Android.App.PendingIntent.GetActivity(context, 0, intent, global::Android.App.PendingIntentFlags.OneShot | global::Android.App.PendingIntentFlags.Immutable);
+            var pendingIntent = global::Android.App.PendingIntent.GetActivity(context, id, intent, global::Android.App.PendingIntentFlags.OneShot | global::Android.App.PendingIntentFlags.Immutable);
 
             var builder = new AndroidX.Core.App.NotificationCompat.Builder(context, MainActivityBase.CHANNEL_ID)
                 .SetContentTitle(title)
@@ -107,9 +110,7 @@ namespace CaldaVex.Android
                 .SetContentIntent(pendingIntent);
 
             var notificationManager = global::Android.App.NotificationManager.FromContext(context);
-            // A random ID means each alert is added as its own notification instead of replacing
-            // an earlier one.
-            notificationManager.Notify(new Random().Next(), builder.Build());
+            notificationManager.Notify(id, builder.Build());
         }
 
         private ApplicationState GetApplicationState()
@@ -155,10 +156,9 @@ namespace CaldaVex.Android
                     });
                 }
 
+                // SubscribeToTags stores the version once the registration has succeeded, so a
+                // failed one is made again at the next start.
                 SubscribeToTags(tags, true);
-                // The version is stored straight away, even though SubscribeToTags finishes later
-                // in the background and may fail.
-                PersistentProperties.PushRegistrationVersion = PersistentProperties.CurrentPushRegistrationVersion;
             }
         }
 
@@ -218,6 +218,7 @@ namespace CaldaVex.Android
                         // The stored list is what UnregisterDeviceForPush later reads to find the
                         // handles to unregister.
                         PersistentProperties.AzurePushRegistrations = regs;
+                        PersistentProperties.PushRegistrationVersion = PersistentProperties.CurrentPushRegistrationVersion;
                     }
                 }
                 catch (Exception ex)

@@ -46,9 +46,13 @@ namespace CaldaVex.Droid
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only changes to Source trigger a load; other property changes do nothing here.
+            // Only changes to Source trigger a load here; other property changes go to the base
+            // renderer.
             if (e.PropertyName != "Source")
+            {
+                base.OnElementPropertyChanged(sender, e);
                 return;
+            }
 
             TryLoadUrl();
         }
@@ -63,7 +67,7 @@ namespace CaldaVex.Droid
                 return;
 
             // Skips reloading when Source is set again to the same URL, so a PDF is not downloaded
-            // twice for one address.
+            // twice for one address; after a failed load the same URL is tried again.
             if (source.Url == _previousUrl)
                 return;
 
@@ -105,6 +109,7 @@ namespace CaldaVex.Droid
                 {
                     if (string.IsNullOrWhiteSpace(localPath))
                     {
+                        _previousUrl = null;
                         Injection.Resolve<IToast>().ShowToastError("Error loading PDF");
                         Control.LoadData("Failed to load, please try again...", "text/plain", null);
                         return;

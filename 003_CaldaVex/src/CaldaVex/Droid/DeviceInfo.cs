@@ -20,14 +20,14 @@ namespace CaldaVex.Droid
             var pm = context.PackageManager;
             var packages = pm.GetInstalledPackages(global::Android.Content.PM.PackageInfoFlags.MetaData);
             var info = pm.GetPackageInfo(context.PackageName, 0);
-            // Either path returns the full 64-bit version code; only API 28 and above is checked
-            // explicitly.
+            // Either path returns the full 64-bit version code; LongVersionCode exists from API 28
+            // on, and below it PackageInfoCompat reads the older version code.
             if ((int)Build.VERSION.SdkInt >= 28)
             {
-                return PackageInfoCompat.GetLongVersionCode(info);
+                return info.LongVersionCode;
             }
 
-            return info.LongVersionCode;
+            return PackageInfoCompat.GetLongVersionCode(info);
         }
 
         /// <summary>
