@@ -28,12 +28,13 @@ namespace CaldaVex.Tests
 
             phone.Do("push " + TenOff);
             Assert.Equal(1, SavedDiscounts(1));
-            Assert.Contains("10% off", phone.Go("Wallet"));
+            phone.Go("Wallet");
+            Assert.True(phone.WaitFor("10% off"));
 
             phone = App.Start(dataDir);
-            var wallet = phone.Go("Wallet");
-            Assert.Contains("10% off", wallet);
-            Assert.Contains("Any pre-roll", wallet);
+            phone.Go("Wallet");
+            Assert.True(phone.WaitFor("10% off"));
+            Assert.Contains("Any pre-roll", phone.Screen());
         }
 
         [Fact]
@@ -49,9 +50,9 @@ namespace CaldaVex.Tests
             phone.Do("open 2");
             Assert.Equal(1, SavedDiscounts(1));
             phone.Go("McMinnville");
-            var wallet = phone.Go("Wallet");
-            Assert.Contains("5% off", wallet);
-            Assert.DoesNotContain("10% off", wallet);
+            phone.Go("Wallet");
+            Assert.True(phone.WaitFor("5% off"));
+            Assert.DoesNotContain("10% off", phone.Screen());
             Assert.Single(DeviceState.Current.Notifications);
         }
 
