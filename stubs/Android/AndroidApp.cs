@@ -159,8 +159,6 @@ namespace Android.Content.PM
             if (packageName != m.Package) throw new NameNotFoundException(packageName);
             return new PackageInfo { PackageName = m.Package, VersionName = m.VersionName, VersionCode = (int)m.VersionCode, LongVersionCode = m.VersionCode };
         }
-
-        public IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags) => new List<PackageInfo> { GetPackageInfo(AppManifest.Load().Package, flags) };
     }
 
     // AndroidManifest.xml in AppContext.BaseDirectory (the app head copies it there).

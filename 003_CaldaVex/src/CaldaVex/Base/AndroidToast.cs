@@ -64,7 +64,7 @@ namespace CaldaVex.Base
 
             var layout = (LayoutInflater)Application.Context.GetSystemService(global::Android.Content.Context.LayoutInflaterService);
             var layoutView = layout.Inflate(Resource.Layout.custom_toast, null);
-            var textView = ((TextView)layoutView.FindViewById(Resource.Id.text));
+            var textView = (TextView)layoutView.FindViewById(Resource.Id.text);
             textView?.SetText(message, TextView.BufferType.Normal);
             if (!string.IsNullOrEmpty(textHexColor))
                 textView?.SetTextColor(Color.ParseColor(textHexColor));

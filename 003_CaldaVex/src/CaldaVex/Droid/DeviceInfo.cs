@@ -16,13 +16,10 @@ namespace CaldaVex.Droid
 
         public long GetBuildNumber()
         {
-            var context = _context;
-            var pm = context.PackageManager;
-            var packages = pm.GetInstalledPackages(global::Android.Content.PM.PackageInfoFlags.MetaData);
-            var info = pm.GetPackageInfo(context.PackageName, 0);
+            var info = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
             // Either path returns the full 64-bit version code; LongVersionCode exists from API 28
             // on, and below it PackageInfoCompat reads the older version code.
-            if ((int)Build.VERSION.SdkInt >= 28)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
             {
                 return info.LongVersionCode;
             }
