@@ -170,7 +170,7 @@ namespace CaldaVex.Base
             return AzurePushRegistrations?.FirstOrDefault(x => x.TemplateName == PushNotificationConstants.BackgroundNotificationPushTemplateName) ?? new PnsRegistration();
         }
 
-        public static bool IsAlertPushEnalbed(LocationInfo location)
+        public static bool IsAlertPushEnabled(LocationInfo location)
         {
             // Each tag is expected as "prefix:GUID", and only the second segment is compared, e.g.
             // "loc:ab12" gives "ab12". False when there is no alert registration.
@@ -179,7 +179,7 @@ namespace CaldaVex.Base
 
         public static bool IsBackgroundPushEnabled(LocationInfo location)
         {
-            // Same tag rule as IsAlertPushEnalbed, applied to the background template.
+            // Same tag rule as IsAlertPushEnabled, applied to the background template.
             return AzurePushRegistrations?.FirstOrDefault(x => x.TemplateName == PushNotificationConstants.BackgroundNotificationPushTemplateName)?.Tags.Any(tag => tag.Split(':')[1] == location.GUID) ?? false;
         }
 

@@ -254,7 +254,7 @@ namespace CaldaVex.Base
         /// applies to every screen model.
         /// </summary>
         public static int TimeMinimumLengthLoadingMS = 750;
-        private DateTime _timeLoadingCanDissapear = new DateTime();
+        private DateTime _timeLoadingCanDisappear = new DateTime();
 
         /// <summary>
         /// Shows the loading popup while the task runs, for at least TimeMinimumLengthLoadingMS;
@@ -264,7 +264,7 @@ namespace CaldaVex.Base
         {
             return _lockLoadingPage.LockAsync(async () =>
             {
-                _timeLoadingCanDissapear = DateTime.Now.AddMilliseconds(TimeMinimumLengthLoadingMS);
+                _timeLoadingCanDisappear = DateTime.Now.AddMilliseconds(TimeMinimumLengthLoadingMS);
                 await Managers.ViewManager.Inst.ShowLoading();
                 try
                 {
@@ -272,7 +272,7 @@ namespace CaldaVex.Base
                 }
                 finally
                 {
-                    var remaining = _timeLoadingCanDissapear - DateTime.Now;
+                    var remaining = _timeLoadingCanDisappear - DateTime.Now;
                     if (remaining > TimeSpan.Zero)
                         await Task.Delay(remaining);
                     await Managers.ViewManager.Inst.HideLoading();
@@ -280,7 +280,7 @@ namespace CaldaVex.Base
             });
         }
 
-        protected async Task<T> ResultWIthLoading<T>(Task<T> task)
+        protected async Task<T> ResultWithLoading<T>(Task<T> task)
         {
             await RunWithLoading(task);
             return await task;

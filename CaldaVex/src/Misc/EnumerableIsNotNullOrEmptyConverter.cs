@@ -9,7 +9,7 @@ namespace CaldaVex.Misc
     /// Binding converter that reports true when the bound collection has at least one item; a null
     /// value counts as empty.
     /// </summary>
-    public class EnumberableIsNotNullOrEmptyConverter : ODConverterAbs
+    public class EnumerableIsNotNullOrEmptyConverter : ODConverterAbs
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -19,7 +19,7 @@ namespace CaldaVex.Misc
             var list = value as IEnumerable<object>;
             // Only reference-type sequences pass this cast, since covariance does not apply to
             // value types; an IEnumerable of int throws here.
-            if(list == null) throw new ApplicationException("value is not IEnumerable in EnumberableIsNotNullOrEmptyConverter");
+            if(list == null) throw new ApplicationException("value is not IEnumerable in EnumerableIsNotNullOrEmptyConverter");
             return !list.IsNullOrEmpty();
         }
     }

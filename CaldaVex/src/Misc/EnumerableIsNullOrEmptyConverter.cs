@@ -9,7 +9,7 @@ namespace CaldaVex.Misc
     /// <summary>
     /// True for a null or empty sequence.
     /// </summary>
-    public class EnumberableIsNullOrEmptyConverter : ODConverterAbs
+    public class EnumerableIsNullOrEmptyConverter : ODConverterAbs
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

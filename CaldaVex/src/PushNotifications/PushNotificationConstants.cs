@@ -30,7 +30,7 @@ namespace CaldaVex.PushNotifications
         /// <summary>
         /// Name of the flag iOS reads to wake the app for a background push.
         /// </summary>
-        public static string AlertContentAvaliable = "content-available";
+        public static string AlertContentAvailable = "content-available";
         /// <summary>
         /// Registration name of the template; it must match what the sender targets.
         /// </summary>
@@ -39,7 +39,7 @@ namespace CaldaVex.PushNotifications
         /// One payload serves both platforms: "notification" for Android, "aps" with an alert for
         /// iOS, and "data" carrying the same values for the app to read.
         /// </summary>
-        public static string AlertNotifiactionPushTemplate = @"{
+        public static string AlertNotificationPushTemplate = @"{
 			""notification"":{
 				""title"":""$(" + AlertTitleTemplateKey + @")"",
 				""body"":""$(" + AlertMessageTemplateKey + @")""
@@ -62,7 +62,7 @@ namespace CaldaVex.PushNotifications
         /// Same as the alert template except that "aps" holds only content-available, so iOS shows
         /// no alert and the app is woken to handle the data itself.
         /// </summary>
-        public static string BackgroundNotifiactionPushTemplate = @"{
+        public static string BackgroundNotificationPushTemplate = @"{
 			""notification"":{
 				""title"":""$(" + AlertTitleTemplateKey + @")"",
 				""body"":""$(" + AlertMessageTemplateKey + @")""

@@ -15,14 +15,14 @@ namespace CaldaVex.Views
         /// <summary>
         /// Items shown on the map through its ItemsSource binding; no change handler is attached.
         /// </summary>
-        public static readonly BindableProperty MapPostionsProperty = BindableProperty.Create(
-         nameof(MapPostions),
+        public static readonly BindableProperty MapPositionsProperty = BindableProperty.Create(
+         nameof(MapPositions),
          typeof(ObservableCollection<Position>),
          typeof(PrimaryMapView), defaultBindingMode: BindingMode.TwoWay, propertyChanged: null);
-        public ObservableCollection<Position> MapPostions
+        public ObservableCollection<Position> MapPositions
         {
-            get => (ObservableCollection<Position>)GetValue(MapPostionsProperty);
-            set => SetValue(MapPostionsProperty, value);
+            get => (ObservableCollection<Position>)GetValue(MapPositionsProperty);
+            set => SetValue(MapPositionsProperty, value);
         }
 
         public static readonly BindableProperty MapMovePositionProperty = BindableProperty.Create(

@@ -43,7 +43,7 @@ namespace CaldaVex.Views
 
         async Task LoadData()
         {
-            var resultLoading = await ResultWIthLoading(Task.Run(async () =>
+            var resultLoading = await ResultWithLoading(Task.Run(async () =>
             {
                 var deviceId = Resolve<IDeviceInfo>().GetUniqueIdentifier();
                 var result = await CaldaVexApi.DeviceRaffleEntries(deviceId);

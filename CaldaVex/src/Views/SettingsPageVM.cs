@@ -162,8 +162,8 @@ namespace CaldaVex.Views
             {
                 GUID = x.Split(':')[1], 
                 LocationName = locations.FirstOrDefault(y => y.GUID == x.Split(':')[1]).Name, 
-                IsAlertEnabled = PersistentProperties.IsAlertPushEnalbed(locations.FirstOrDefault(y => y.GUID == x.Split(':')[1])),
-                IsBackgroundEnabled = PersistentProperties.IsAlertPushEnalbed(locations.FirstOrDefault(y => y.GUID == x.Split(':')[1]))
+                IsAlertEnabled = PersistentProperties.IsAlertPushEnabled(locations.FirstOrDefault(y => y.GUID == x.Split(':')[1])),
+                IsBackgroundEnabled = PersistentProperties.IsAlertPushEnabled(locations.FirstOrDefault(y => y.GUID == x.Split(':')[1]))
             }).ToList();
 
             // Every known location missing from the tags is appended with both switches off, so

@@ -191,7 +191,7 @@ namespace CaldaVex.Android
                         {
                             // The background and alert registrations share the base tags, plus
                             // "background" or "alert", so senders can target either one.
-                            var backgroundRegistration = hub.RegisterTemplate(handle.ToString(), PushNotificationConstants.BackgroundNotificationPushTemplateName, PushNotificationConstants.BackgroundNotifiactionPushTemplate, listTags.Append("background").ToArray());
+                            var backgroundRegistration = hub.RegisterTemplate(handle.ToString(), PushNotificationConstants.BackgroundNotificationPushTemplateName, PushNotificationConstants.BackgroundNotificationPushTemplate, listTags.Append("background").ToArray());
                             regs.Add(new PnsRegistration
                             {
                                 RegistrationId = backgroundRegistration.RegistrationId,
@@ -204,7 +204,7 @@ namespace CaldaVex.Android
 
                         if (!regs.Any(x => x.TemplateName == PushNotificationConstants.AlertNotificationPushTemplateName))
                         {
-                            var alertRegistration = hub.RegisterTemplate(handle.ToString(), PushNotificationConstants.AlertNotificationPushTemplateName, PushNotificationConstants.AlertNotifiactionPushTemplate, listTags.Append("alert").ToArray());
+                            var alertRegistration = hub.RegisterTemplate(handle.ToString(), PushNotificationConstants.AlertNotificationPushTemplateName, PushNotificationConstants.AlertNotificationPushTemplate, listTags.Append("alert").ToArray());
                             regs.Add(new PnsRegistration
                             {
                                 RegistrationId = alertRegistration.RegistrationId,
