@@ -185,8 +185,8 @@ namespace CaldaVex.Base
 
 		public static Task ClearAll()
         {
-			// Clears every stored key, including push registrations. The in-memory LogSessionGuid
-			// and GetDeviceID are not affected.
+			// Clears every key in Application.Properties, including push registrations. The
+			// Preferences settings, the in-memory LogSessionGuid and GetDeviceID are not affected.
 			Application.Current.Properties.Clear();
 			return Application.Current.SavePropertiesAsync();
 		}

@@ -9,7 +9,8 @@ namespace CaldaVex.Base
 {
     /// <summary>
     /// App settings stored in Xamarin.Essentials Preferences under each property's own name, plus
-    /// some values that are held only in memory.
+    /// some values that are held only in memory; the ApplicationProperties part keeps its values in
+    /// Application.Properties.
     /// </summary>
     public static partial class PersistentProperties
     {
@@ -112,7 +113,7 @@ namespace CaldaVex.Base
         }
         public static DateTime? InventoryHasShown {
             // A missing key gives null, which keeps "never set" apart from a stored value.
-            get => Preferences.ContainsKey(nameof(InventoryHasShown)) ? Preferences.Get(nameof(InventoryHasShown), DateTime.MinValue) : (DateTime?)null;
+            get => Preferences.ContainsKey(nameof(InventoryHasShown)) ? Preferences.Get(nameof(InventoryHasShown), DateTime.MinValue) : null;
             set {
                 // Setting null removes the key, so the getter then returns null.
                 if (value.HasValue)
@@ -123,7 +124,7 @@ namespace CaldaVex.Base
         }
         public static long? NotificationDismissedTicks {
             // Ticks are stored as a long; null means not yet recorded.
-            get => Preferences.ContainsKey(nameof(NotificationDismissedTicks)) ? Preferences.Get(nameof(NotificationDismissedTicks), 0L) : (long?)null;
+            get => Preferences.ContainsKey(nameof(NotificationDismissedTicks)) ? Preferences.Get(nameof(NotificationDismissedTicks), 0L) : null;
             set {
                 if (value.HasValue)
                     Preferences.Set(nameof(NotificationDismissedTicks), value.Value);
@@ -133,7 +134,7 @@ namespace CaldaVex.Base
         }
         public static long? AfterNotificationResponseTicks {
             // Same null and remove rule as NotificationDismissedTicks.
-            get => Preferences.ContainsKey(nameof(AfterNotificationResponseTicks)) ? Preferences.Get(nameof(AfterNotificationResponseTicks), 0L) : (long?)null;
+            get => Preferences.ContainsKey(nameof(AfterNotificationResponseTicks)) ? Preferences.Get(nameof(AfterNotificationResponseTicks), 0L) : null;
             set {
                 if (value.HasValue)
                     Preferences.Set(nameof(AfterNotificationResponseTicks), value.Value);

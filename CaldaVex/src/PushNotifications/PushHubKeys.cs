@@ -1,7 +1,7 @@
 namespace CaldaVex.PushNotifications
 {
     /// <summary>
-    /// Push hub settings read from stored preferences, with fixed test values used only in debug
+    /// Push hub settings read from stored app properties, with fixed test values used only in debug
     /// builds when nothing is stored.
     /// </summary>
     public class PushHubKeys

@@ -6,7 +6,7 @@ namespace CaldaVex.PushNotifications
     public class PushNotificationConstants
     {
         /// <summary>
-        /// Not read by PushHubKeys, which reads stored preferences instead.
+        /// Not read by PushHubKeys, which reads stored app properties instead.
         /// </summary>
         public static string HubConnectionString = "Endpoint=sb://notification-hub.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<HUB_ACCESS_KEY>";
         public static string HubName = "Store-CaldaVex-Live";
