@@ -59,7 +59,7 @@ namespace CaldaVex
             await BelriTorData.FillLocations();
 
             var isInOregon = await LocationCore.Inst.IsUserInOregon(OregonLocations.ListZipCodes);
-            Device.BeginInvokeOnMainThread(() => MainPage = isInOregon ? new AppShell() : (Page)new AppShellInvalidLocation());
+            Device.BeginInvokeOnMainThread(() => MainPage = isInOregon ? new AppShell() : new AppShellInvalidLocation());
         }
 
         protected override void OnSleep()

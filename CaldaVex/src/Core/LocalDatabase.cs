@@ -26,9 +26,8 @@ namespace CaldaVex.Core
         /// </summary>
         public SQLiteAsyncConnection GetConnectionAsync(string dbname = "database.db3")
         {
-            string filename = dbname;
             string documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            string path = System.IO.Path.Combine(documentsPath, filename);
+            string path = System.IO.Path.Combine(documentsPath, dbname);
 
             return new SQLiteAsyncConnection(path);
         }

@@ -22,7 +22,7 @@ namespace CaldaVex.Location
         /// Opens driving directions from the current position to the given store; every failure
         /// shows a toast and returns.
         /// </summary>
-        public async Task TryGetLocationAsync(Models.LocationInfo locationInfo)
+        public async Task TryNavigateToLocationAsync(Models.LocationInfo locationInfo)
         {
             try
             {
@@ -30,15 +30,13 @@ namespace CaldaVex.Location
                 var status = await PermissionCore.Inst.CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse());
                 if (status != PermissionStatus.Granted)
                 {
-                    var errorMessage = "The apps Location Permission is not granted...";
-                    Injection.Resolve<IToast>().ShowToastWarning(errorMessage, ToastLength.Short);
+                    Injection.Resolve<IToast>().ShowToastWarning("The apps Location Permission is not granted...", ToastLength.Short);
                     return;
                 }
 
                 if (!PermissionCore.Inst.IsLocationAvailable())
                 {
-                    var errorMessage = "Please turn GPS on and try again...";
-                    Injection.Resolve<IToast>().ShowToastWarning(errorMessage, ToastLength.Short);
+                    Injection.Resolve<IToast>().ShowToastWarning("Please turn GPS on and try again...", ToastLength.Short);
                     return;
                 }
 
@@ -73,8 +71,7 @@ namespace CaldaVex.Location
                         }
                         default:
                         {
-                            var errMessage = $"Unknown device platform...";
-                            Injection.Resolve<IToast>().ShowToastError(errMessage, ToastLength.Short);
+                            Injection.Resolve<IToast>().ShowToastError("Unknown device platform...", ToastLength.Short);
                             // Unsupported platforms return without opening anything.
                             return;
                         }
@@ -147,8 +144,7 @@ namespace CaldaVex.Location
             var geocoder = new Geocoder();
             var addressList = await geocoder.GetAddressesForPositionAsync(position);
             // Only the first geocoder result is used; if there is none, the result is null.
-            var firstAddress = addressList.FirstOrDefault();
-            return firstAddress;
+            return addressList.FirstOrDefault();
         }
 
         /// <summary>

@@ -97,8 +97,7 @@ namespace CaldaVex.Managers
                 var pages = new List<Views.LoadingViewPopup>();
                 foreach(var p in PopupNavigation.Instance.PopupStack)
                 {
-                    var page = p as Views.LoadingViewPopup;
-                    if(page is not null)
+                    if(p is Views.LoadingViewPopup page)
                     {
                         pages.Add(page);
                     }

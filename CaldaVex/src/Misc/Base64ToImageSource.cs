@@ -18,7 +18,7 @@ namespace CaldaVex.Misc
             {
                 // Decoding runs each time the stream is opened, so invalid base64 throws then, not
                 // here.
-                return ImageSource.FromStream(() => new System.IO.MemoryStream(System.Convert.FromBase64String(base64String))); ;
+                return ImageSource.FromStream(() => new System.IO.MemoryStream(System.Convert.FromBase64String(base64String)));
             }
             return null;
 

@@ -13,19 +13,17 @@ namespace CaldaVex.Misc
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A string parameter, even a numeric one, returns null.
-            if (value is null || !(value is IList<string> list) || !(parameter is int))
+            if (value is null || !(value is IList<string> list) || !(parameter is int position))
             {
                 return null;
             }
-            int position = (int)parameter;
             if (position < 0)
             {
                 // For example -1 on a list of 3 gives index 2.
                 position = list.Count + position;
             }
             // An index still out of range after the adjustment throws.
-            var result = list.ElementAt(position);
-            return result;
+            return list.ElementAt(position);
         }
     }
 }

@@ -17,17 +17,17 @@ namespace CaldaVex.Misc
                 case String data:
                     // Null never matches the String case, so this check handles only the empty
                     // string.
-                    if ((string)value == "" || (string)value == null)
+                    if (data == "" || data == null)
                         return null;
                     // Any string starting with "http" is parsed as an absolute URI, and a
                     // malformed one throws.
-                    if (((string)value).StartsWith("http")) // Absolute url: load from web
+                    if (data.StartsWith("http")) // Absolute url: load from web
                     {
-                        uri = new Uri((string)value);
+                        uri = new Uri(data);
                     
                     } else
                     {
-                        uri = new Uri("resource://" + "CaldaVex" + "." + ((string)value).Replace("/", "."));
+                        uri = new Uri("resource://" + "CaldaVex" + "." + data.Replace("/", "."));
                     }
                 
                     break;

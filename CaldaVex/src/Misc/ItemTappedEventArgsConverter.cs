@@ -11,10 +11,8 @@ namespace CaldaVex.Misc
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is ItemTappedEventArgs)
+            if (value is ItemTappedEventArgs args)
             {
-                var args = (ItemTappedEventArgs)value;
-
                 return args.Item;
             }
 

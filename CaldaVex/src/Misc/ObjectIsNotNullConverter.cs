@@ -11,7 +11,7 @@ namespace CaldaVex.Misc
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
-            return value is null ? false : true;
+            return value is not null;
         }
     }
 }

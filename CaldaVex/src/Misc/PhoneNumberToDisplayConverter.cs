@@ -17,20 +17,18 @@ namespace CaldaVex.Misc
                 return "";
             }
 
-            var test = value as string;
-            test = test.Replace("+1", "");
-            var cleaned = Regex.Replace(test, @"[^0-9]+", "");
+            var number = value as string;
+            number = number.Replace("+1", "");
+            var cleaned = Regex.Replace(number, @"[^0-9]+", "");
             // Fewer than six digits returns the text without "+1" but otherwise unformatted,
             // because the format needs at least six digits.
             if (cleaned.Length < 6)
             {
-                return test;
+                return number;
             }
             // Everything after the sixth digit goes into the last group, so eleven digits give a
             // five-digit tail.
-            string formated = String.Format("({0}) {1}-{2}", cleaned.Substring(0, 3), cleaned.Substring(3, 3), cleaned.Substring(6));
-
-            return formated;
+            return String.Format("({0}) {1}-{2}", cleaned.Substring(0, 3), cleaned.Substring(3, 3), cleaned.Substring(6));
         }
 
       

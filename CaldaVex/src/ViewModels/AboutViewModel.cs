@@ -33,7 +33,7 @@ namespace CaldaVex.ViewModels
             set => SetBindableProperty(() => OtherLocations, value);
         }
 
-        public IAsyncCommand NavigateToLocation => SetCommandReentranceBlockAsync(() => NavigateToLocation, () => LocationCore.Inst.TryGetLocationAsync(LocationInfo));
+        public IAsyncCommand NavigateToLocation => SetCommandReentranceBlockAsync(() => NavigateToLocation, () => LocationCore.Inst.TryNavigateToLocationAsync(LocationInfo));
 
         public IAsyncCommand OpenWebCommand => SetCommandReentranceBlockAsync(() => OpenWebCommand, () => Launcher.OpenAsync(LocationInfo.Website));
 

@@ -37,7 +37,7 @@ namespace CaldaVex.Views
                             _blockCarouselView.Position = 0;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }

@@ -16,10 +16,10 @@ namespace CaldaVex.Views
 
             // Only List<string> and List<RowColorLogic> get a view model; any other type,
             // including null, leaves BindingContext unset and the list shows nothing.
-            if (list is List<string>)
-                BindingContext = new StringListPopupViewModel(list as List<string>);
-            if (list is List<RowColorLogic>)
-                BindingContext = new RowColorPopupViewModel(list as List<RowColorLogic>);
+            if (list is List<string> strings)
+                BindingContext = new StringListPopupViewModel(strings);
+            if (list is List<RowColorLogic> rows)
+                BindingContext = new RowColorPopupViewModel(rows);
         }
         void Close_Button_Clicked(object sender, EventArgs e)
         {

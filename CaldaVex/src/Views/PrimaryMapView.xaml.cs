@@ -42,18 +42,18 @@ namespace CaldaVex.Views
         /// </summary>
         static void MapMoveChangeValue(BindableObject bindable, object oldValue, object newValue)
         {
-            if (bindable is PrimaryMapView ua 
-                && newValue is LocationInfo li)
+            if (bindable is PrimaryMapView mapView 
+                && newValue is LocationInfo location)
             {
-                var pos = new Position(li.Latitude, li.Longitude);
+                var pos = new Position(location.Latitude, location.Longitude);
                 // Centres the map on the place with a half-mile radius.
-                ua.maps.MoveToRegion(MapSpan.FromCenterAndRadius(pos, Distance.FromMiles(0.5)));
+                mapView.maps.MoveToRegion(MapSpan.FromCenterAndRadius(pos, Distance.FromMiles(0.5)));
                 // Pins accumulate: earlier pins are never removed, so each new place adds one
                 // more, even a repeated one.
-                ua.maps.Pins.Add(new Pin
+                mapView.maps.Pins.Add(new Pin
                 {
-                    Label = li.Name,
-                    Address = li.StreetAddress,
+                    Label = location.Name,
+                    Address = location.StreetAddress,
                     Type = PinType.Place,
                     Position = pos,
                 });

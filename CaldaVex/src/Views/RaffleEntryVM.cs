@@ -57,11 +57,11 @@ namespace CaldaVex.Views
                 // InventoryLocationNum; an entry with no match keeps its Location as received.
                 Resolve<ILocationData>().GetLocationList().ForEach(location =>
                 {
-                    result.ForEach(raffle =>
+                    result.ForEach(entry =>
                     {
-                        if (raffle.LocationId == location.InventoryLocationNum)
+                        if (entry.LocationId == location.InventoryLocationNum)
                         {
-                            raffle.Location = new Models.Location()
+                            entry.Location = new Models.Location()
                             {
                                 Name = location.Name
                             };

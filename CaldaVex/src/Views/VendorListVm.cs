@@ -69,7 +69,7 @@ namespace CaldaVex.Views
             {
                 // Vendors is replaced only when the call returns a list, so a null result leaves
                 // the previously shown vendors in place.
-                await CaldaVexApi.GetVendors("1CC87F18-3186-4045-A62E-6FC3B276165B").ContinueWith(vendorsTask =>
+                await CaldaVexApi.GetVendors(WelleZa.BelriTorData.LOCATION_GUID).ContinueWith(vendorsTask =>
                 {
                     if (vendorsTask.IsCompleted && vendorsTask.Result != null)
                     {

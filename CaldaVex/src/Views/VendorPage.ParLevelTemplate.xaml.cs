@@ -24,24 +24,24 @@ namespace CaldaVex.Views
 					RowDefinitions = { new RowDefinition { Height=GridLength.Auto }, new RowDefinition { Height = GridLength.Auto } }
 				};
 
-				var txtParType = new Label
+				var descriptionLabel = new Label
 				{
 					FontSize = (Device.GetNamedSize(NamedSize.Small, typeof(Label))),
 					HorizontalTextAlignment = TextAlignment.Start,
 					TextColor = Color.Black,
 					VerticalOptions = LayoutOptions.CenterAndExpand
 				};
-				Grid.SetColumn(txtParType, 0);
-				Grid.SetColumnSpan(txtParType, 4);
-				Grid.SetRow(txtParType, 0);
-				txtParType.SetBinding(Label.TextProperty, new Binding("Description"));
+				Grid.SetColumn(descriptionLabel, 0);
+				Grid.SetColumnSpan(descriptionLabel, 4);
+				Grid.SetRow(descriptionLabel, 0);
+				descriptionLabel.SetBinding(Label.TextProperty, new Binding("Description"));
 				var recognizer = new TapGestureRecognizer();
 				// Taps on any row reach the same page handler; the tapped label is what tells rows
 				// apart.
 				recognizer.Tapped += TapGestureRecognizer_Tapped;
-				txtParType.GestureRecognizers.Add(recognizer);
+				descriptionLabel.GestureRecognizers.Add(recognizer);
 
-				grid.Children.Add(txtParType);
+				grid.Children.Add(descriptionLabel);
 
 				var minValue = new Label { FontSize = (Device.GetNamedSize(NamedSize.Small, typeof(Label))), HorizontalTextAlignment = TextAlignment.Start, TextColor = Color.Black, VerticalOptions = LayoutOptions.CenterAndExpand };
 				minValue.SetBinding(Label.TextProperty, new Binding("MinAmount"));
@@ -117,12 +117,10 @@ namespace CaldaVex.Views
 				// overlap.
 				grid.Children.Add(viewProductButton);
 
-				var cell = new ViewCell
+				return new ViewCell
 				{
 					View = grid
 				};
-
-				return cell;
 			});
 		}
 	}

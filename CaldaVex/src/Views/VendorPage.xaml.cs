@@ -90,11 +90,10 @@ namespace CaldaVex.Views
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            if (sender is Label peach)
+            if (sender is Label label)
             {
-                string text = peach.Text;
                 // Not awaited, so the toast shows before the copy finishes.
-                Clipboard.SetTextAsync(text);
+                Clipboard.SetTextAsync(label.Text);
                 Injection.Resolve<IToast>().ShowToastSuccess("Copied to clipboard", ToastLength.Short);
             }
         }

@@ -256,10 +256,10 @@ namespace CaldaVex.Views
 
         public override async Task OnAppearing()
         {
-            var ListVendors = PersistentProperties.ListVendors;
+            var cachedVendors = PersistentProperties.ListVendors;
             // Names saved on the device with no entry in the cached vendor list; they are fetched
             // by name in the background below.
-            var missingVendors = (ListVendorNames ?? new List<string>()).Where(x => !ListVendors.Any(y => y.Name == x));
+            var missingVendors = (ListVendorNames ?? new List<string>()).Where(x => !cachedVendors.Any(y => y.Name == x));
             if (!missingVendors.IsNullOrEmpty())
             {
                 // Runs without being awaited, so the report lookup below can run before the
@@ -271,13 +271,13 @@ namespace CaldaVex.Views
                         var vendor = await CaldaVexApi.GetVendorByName(SelectedLocation.GUID, ParentCompany.BelriTor, vendorName);
                         if (vendor != null)
                         {
-                            ListVendors.Add(vendor);
+                            cachedVendors.Add(vendor);
                         }
                     }
 
                     // The cache is written back sorted by name once every missing vendor has been
                     // tried; names the server did not return stay missing.
-                    PersistentProperties.ListVendors = ListVendors.OrderBy(x => x.Name).ToList();
+                    PersistentProperties.ListVendors = cachedVendors.OrderBy(x => x.Name).ToList();
                 });
             }
 
@@ -296,14 +296,13 @@ namespace CaldaVex.Views
             Vendor vendor = null;
             await RunWithLoading(Task.Run(async () =>
             {
-                var ListVendors = await CaldaVexApi.GetVendors("PARENT_COMPANY_ID");
+                var vendors = await CaldaVexApi.GetVendors("PARENT_COMPANY_ID");
                 // The same trimmed, case-insensitive match as ViewProducts; the first match wins
                 // when names collide.
-                vendor = ListVendors?.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor.Trim().ToLower());
+                vendor = vendors?.FirstOrDefault(x => x.Name.Trim().ToLower() == SelectedVendor.Trim().ToLower());
                 if (vendor != null)
                 {
-                    var defs = await CaldaVexApi.GetParLevelDefs(vendor.VendorId, SelectedLocation.GUID);
-                    ListParLevelDefinitions = defs;
+                    ListParLevelDefinitions = await CaldaVexApi.GetParLevelDefs(vendor.VendorId, SelectedLocation.GUID);
                 }
             }));
 
@@ -333,12 +332,12 @@ namespace CaldaVex.Views
                         // Unlike the other lookups this one neither trims nor stops at the first
                         // match: more than one hit is reported as an error and none as "not
                         // found".
-                        var vendor = vendors.FindAll(x => x.Name.ToLower() == SelectedVendor.ToLower());
-                        if (vendor.Count == 1)
+                        var matchingVendors = vendors.FindAll(x => x.Name.ToLower() == SelectedVendor.ToLower());
+                        if (matchingVendors.Count == 1)
                         {
-                            ListPaymentLogs = await CaldaVexApi.GetPaymentLogsForVendor(SelectedLocation.GUID, vendor[0].VendorId);
+                            ListPaymentLogs = await CaldaVexApi.GetPaymentLogsForVendor(SelectedLocation.GUID, matchingVendors[0].VendorId);
                         }
-                        else if (vendor.Count > 1)
+                        else if (matchingVendors.Count > 1)
                         {
                             Injection.Resolve<IToast>().ShowToastError("Error loading vendor...", ToastLength.Long);
                         }

@@ -20,14 +20,12 @@ namespace ToolsetCore.Azure
 				case DeployableServices.BelriTor:
 					{
 						hubName = "TelviBex-CaldaVex-Live";
-						string connectionString = "Endpoint=sb://TelviBex-CaldaVex-Hub.servicebus.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<live-shared-access-key>";
-						return connectionString;
+						return "Endpoint=sb://TelviBex-CaldaVex-Hub.servicebus.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<live-shared-access-key>";
 					}
 				case DeployableServices.BelriTorDebug:
 					{
 						hubName = "TelviBex-CaldaVex-Debug";
-						string connectionString = "Endpoint=sb://telvibex-caldavex-hub.servicebus.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<debug-shared-access-key>";
-						return connectionString;
+						return "Endpoint=sb://telvibex-caldavex-hub.servicebus.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<debug-shared-access-key>";
 					}
 				default:
 					throw new ApplicationException("Invalid service");

@@ -26,7 +26,7 @@ namespace ToolsetCore.Azure
 
 			// Registrations are grouped by device handle, so all registrations for one device fall
 			// into the same group.
-			var groups = new List<RegistrationDescription>(registrations).GroupBy(x => x.PnsHandle).ToDictionary(x => x.Key, y => y.ToList());
+			var groups = registrations.GroupBy(x => x.PnsHandle).ToDictionary(x => x.Key, y => y.ToList());
 
 			foreach (var kv in groups)
 			{
@@ -45,8 +45,7 @@ namespace ToolsetCore.Azure
 		/// </summary>
 		public static async Task<IEnumerable<RegistrationDescription>> GetRegistrations(DeployableServices service, string tag = "")
 		{
-			var hubName = "";
-			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out hubName), hubName);
+			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out var hubName), hubName);
 
 			var result = await client.GetAllRegistrationsAsync(100);
 			var listRegistrations = new List<RegistrationDescription>();
@@ -74,8 +73,7 @@ namespace ToolsetCore.Azure
 		/// </summary>
 		public static async Task<IEnumerable<RegistrationDescription>> GetRegistrationsForTag(DeployableServices service, string tag)
 		{
-			var hubName = "";
-			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out hubName), hubName);
+			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out var hubName), hubName);
 
 			var result = await client.GetRegistrationsByTagAsync(tag, 100);
 			var listRegistrations = new List<RegistrationDescription>();
@@ -95,8 +93,7 @@ namespace ToolsetCore.Azure
 		/// </summary>
 		public static async Task<IEnumerable<RegistrationDescription>> GetRegistrationsForPNS(DeployableServices service, string pns)
 		{
-			var hubName = "";
-			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out hubName), hubName);
+			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out var hubName), hubName);
 
 			var result = await client.GetRegistrationsByChannelAsync(pns, 100);
 			var listRegistrations = new List<RegistrationDescription>();
@@ -116,16 +113,14 @@ namespace ToolsetCore.Azure
 		/// </summary>
 		public static async Task DeleteRegistration(DeployableServices service, string registrationId)
 		{
-			var hubName = "";
-			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out hubName), hubName);
+			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out var hubName), hubName);
 
 			await client.DeleteRegistrationAsync(registrationId);
 		}
 
 		public static async Task UpdateRegistration(DeployableServices service, RegistrationDescription registration)
 		{
-			var hubName = "";
-			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out hubName), hubName);
+			var client = new NotificationHubClient(AzureConfig.GetConnectionString(service, out var hubName), hubName);
 
 			await client.UpdateRegistrationAsync(registration);
 		}
