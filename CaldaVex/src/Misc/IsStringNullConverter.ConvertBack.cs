@@ -5,9 +5,9 @@ using Xamarin.Forms;
 
 namespace CaldaVex.Misc
 {
-    public partial class IsStringNullConverter : IValueConverter
+    public partial class IsStringNullConverter : ODConverterAbs
     {
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return value;
         }
